@@ -1,0 +1,78 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace FavoriteLinkChecker.Tests
+{
+    /// <summary>
+    /// Drives the forms as a user would: clicks their buttons, answers the dialogs they open modally
+    /// and closes the message boxes they show, keeping the boxes' texts in Messages.
+    /// </summary>
+    public static class Ui
+    {
+        static readonly List<(Type Type, Action<Form> Act)> expected = new();
+        static readonly HashSet<Form> seen = new();
+        static System.Windows.Forms.Timer timer;
+
+        public static List<string> Messages { get; } = new();
+
+        public static T Get<T>(object target, string field) =>
+            (T)target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
+
+        public static void Click(Form form, string button) => Get<Button>(form, button).PerformClick();
+
+        /// <summary>Runs act on the next form of type T that is shown, after the caller's click opens it.</summary>
+        public static void When<T>(Action<T> act) where T : Form
+        {
+            expected.Add((typeof(T), form => act((T)form)));
+            if (timer == null)
+            {
+                timer = new System.Windows.Forms.Timer { Interval = 50 };
+                timer.Tick += (sender, e) => Answer();
+                timer.Start();
+            }
+        }
+
+        static void Answer()
+        {
+            foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Visible && f.IsHandleCreated && !seen.Contains(f)).ToList())
+            {
+                if (form.GetType().Name == "MessageBoxForm")
+                {
+                    seen.Add(form);
+                    Messages.Add(form.Text + ": " + form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(form));
+                    form.BeginInvoke(new Action(form.Close));
+                    continue;
+                }
+                int index = expected.FindIndex(e => e.Type == form.GetType());
+                if (index >= 0)
+                {
+                    seen.Add(form);
+                    Action<Form> act = expected[index].Act;
+                    expected.RemoveAt(index);
+                    form.BeginInvoke(new Action(() => act(form)));
+                }
+            }
+        }
+
+        /// <summary>Processes messages until the condition holds; fails after the given seconds.</summary>
+        public static void Until(Func<bool> condition, int seconds = 30)
+        {
+            DateTime end = DateTime.Now.AddSeconds(seconds);
+            while (!condition())
+            {
+                if (DateTime.Now > end)
+                {
+                    throw new TimeoutException("condition not reached");
+                }
+                Application.DoEvents();
+                Thread.Sleep(10);
+            }
+        }
+    }
+}
