@@ -1490,7 +1490,7 @@ namespace FavoriteLinkChecker
                 //リンクを削除
                 if ((bool)dataGridView1.Rows[i].Cells[CONST_DELETE_COLUMN_NAME].Value && !(bool)dataGridView1.Rows[i].Cells[CONST_STAY_COLUMN_NAME].Value)
                 {
-                    Regex r = new Regex(@"(?<=[><""'"+"\n\r" + @"\p{Z}])" + Regex.Escape(_dt.Rows[i][CONST_URL_COLUMN_INDEX].ToString()) + @"(?=[><""'" + "\n\r"+ @"\p{Z}])");                  
+                    Regex r = new Regex(@"(?<=[><""'"+"\n\r" + @"\p{Z}])" + Regex.Escape(dataGridView1.Rows[i].Cells[CONST_URL_COLUMN_NAME].Value.ToString()) + @"(?=[><""'" + "\n\r"+ @"\p{Z}])");                  
                     _strBookmark = r.Replace(this._strBookmark, "");
                 }
                 else if (dataGridView1.Rows[i].Cells[CONST_RESULT_COLUMN_NAME].Value.ToString() == CONST_BAD)
@@ -1498,7 +1498,7 @@ namespace FavoriteLinkChecker
                     //リンク切れを削除
                     if (!(bool)dataGridView1.Rows[i].Cells[CONST_STAY_COLUMN_NAME].Value)
                     {
-                        Regex r = new Regex(@"(?<=[><""'" + "\n\r" + @"\p{Z}])" + Regex.Escape(_dt.Rows[i][CONST_URL_COLUMN_INDEX].ToString()) + @"(?=[><""'" + "\n\r" + @"\p{Z}])");
+                        Regex r = new Regex(@"(?<=[><""'" + "\n\r" + @"\p{Z}])" + Regex.Escape(dataGridView1.Rows[i].Cells[CONST_URL_COLUMN_NAME].Value.ToString()) + @"(?=[><""'" + "\n\r" + @"\p{Z}])");
                         _strBookmark = r.Replace(this._strBookmark, "");
                     }
                 }
@@ -1507,7 +1507,7 @@ namespace FavoriteLinkChecker
                     //確認不能を削除
                     if (!(bool)dataGridView1.Rows[i].Cells[CONST_STAY_COLUMN_NAME].Value)
                     {
-                        Regex r = new Regex(@"(?<=[><""'" + "\n\r" + @"\p{Z}])" + Regex.Escape(_dt.Rows[i][CONST_URL_COLUMN_INDEX].ToString()) + @"(?=[><""'" + "\n\r" + @"\p{Z}])");
+                        Regex r = new Regex(@"(?<=[><""'" + "\n\r" + @"\p{Z}])" + Regex.Escape(dataGridView1.Rows[i].Cells[CONST_URL_COLUMN_NAME].Value.ToString()) + @"(?=[><""'" + "\n\r" + @"\p{Z}])");
                         _strBookmark = r.Replace(this._strBookmark, "");
                     }
                 }
@@ -1516,7 +1516,7 @@ namespace FavoriteLinkChecker
                     //エラーを削除
                     if (!(bool)dataGridView1.Rows[i].Cells[CONST_STAY_COLUMN_NAME].Value)
                     {
-                        Regex r = new Regex(@"(?<=[><""'" + "\n\r" + @"\p{Z}])" + Regex.Escape(_dt.Rows[i][CONST_URL_COLUMN_INDEX].ToString()) + @"(?=[><""'" + "\n\r" + @"\p{Z}])");
+                        Regex r = new Regex(@"(?<=[><""'" + "\n\r" + @"\p{Z}])" + Regex.Escape(dataGridView1.Rows[i].Cells[CONST_URL_COLUMN_NAME].Value.ToString()) + @"(?=[><""'" + "\n\r" + @"\p{Z}])");
                         _strBookmark = r.Replace(this._strBookmark, "");
                     }
                 }
@@ -1525,7 +1525,7 @@ namespace FavoriteLinkChecker
                     //タイムアウトを削除
                     if (!(bool)dataGridView1.Rows[i].Cells[CONST_STAY_COLUMN_NAME].Value)
                     {
-                        Regex r = new Regex(@"(?<=[><""'" + "\n\r" + @"\p{Z}])" + Regex.Escape(_dt.Rows[i][CONST_URL_COLUMN_INDEX].ToString()) + @"(?=[><""'" + "\n\r" + @"\p{Z}])");
+                        Regex r = new Regex(@"(?<=[><""'" + "\n\r" + @"\p{Z}])" + Regex.Escape(dataGridView1.Rows[i].Cells[CONST_URL_COLUMN_NAME].Value.ToString()) + @"(?=[><""'" + "\n\r" + @"\p{Z}])");
                         _strBookmark = r.Replace(this._strBookmark, "");
                     }
                 }

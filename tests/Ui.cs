@@ -17,7 +17,7 @@ namespace FavoriteLinkChecker.Tests
     {
         static readonly List<(Type Type, Action<Form> Act)> expected = new();
         static readonly HashSet<Form> seen = new();
-        static System.Windows.Forms.Timer timer;
+        static readonly System.Threading.Timer timer = new(_ => Answer(), null, 50, 50);
 
         public static List<string> Messages { get; } = new();
 
@@ -26,21 +26,44 @@ namespace FavoriteLinkChecker.Tests
 
         public static void Click(Form form, string button) => Get<Button>(form, button).PerformClick();
 
+        /// <summary>Calls one of the form's own event handlers.</summary>
+        public static void Handle(Form form, string handler, EventArgs e) =>
+            form.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { form, e });
+
         /// <summary>Runs act on the next form of type T that is shown, after the caller's click opens it.</summary>
-        public static void When<T>(Action<T> act) where T : Form
+        public static void When<T>(Action<T> act) where T : Form => When(typeof(T), form => act((T)form));
+
+        public static void When(Type type, Action<Form> act)
         {
-            expected.Add((typeof(T), form => act((T)form)));
-            if (timer == null)
+            lock (expected)
             {
-                timer = new System.Windows.Forms.Timer { Interval = 50 };
-                timer.Tick += (sender, e) => Answer();
-                timer.Start();
+                expected.Add((type, act));
             }
         }
 
+        /// <summary>
+        /// Runs on a pool thread every 50 ms; each answer is handed to the form's own thread.
+        /// </summary>
         static void Answer()
         {
-            foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Visible && f.IsHandleCreated && !seen.Contains(f)).ToList())
+            List<Form> shown;
+            try
+            {
+                shown = Application.OpenForms.Cast<Form>().Where(f => f.Visible && f.IsHandleCreated && !seen.Contains(f)).ToList();
+            }
+            catch (InvalidOperationException)
+            {
+                return; // the list changed while it was read; the next tick reads it again
+            }
+            lock (expected)
+            {
+                Answer(shown);
+            }
+        }
+
+        static void Answer(List<Form> shown)
+        {
+            foreach (Form form in shown)
             {
                 if (form.GetType().Name == "MessageBoxForm")
                 {

@@ -1,0 +1,147 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Windows.Forms;
+using Xunit;
+
+namespace FavoriteLinkChecker.Tests
+{
+    public class FileScreenTests : IDisposable
+    {
+        readonly TestServer server = new();
+        readonly string file = Path.GetTempFileName();
+
+        public void Dispose()
+        {
+            server.Dispose();
+            File.Delete(file);
+        }
+
+        string Text() =>
+            $"ブックマーク\n<a href=\"{server.Url}ok\">OK</a>\n{server.Url}notfound/page\n{server.Url}error\n{server.Url}redirect\n"
+            + $"{server.Url}slow\n{server.Refused}\n<a href=\"{server.Url}ok\">again</a>\n";
+
+        /// <summary>Opens the file screen and loads the file through ファイル選択 and the file setting dialog.</summary>
+        frmFile Open(string encoding = "UTF-8")
+        {
+            File.WriteAllText(file, Text(), Encoding.GetEncoding(encoding));
+            frmFile form = new();
+            form.Show();
+            Choose(form, file, encoding);
+            return form;
+        }
+
+        static void Choose(frmFile form, string path, string encoding, string button = "btnOK")
+        {
+            Ui.When<frmFileSetting>(dialog =>
+            {
+                Ui.Get<TextBox>(dialog, "txtPath").Text = path;
+                Ui.Get<ComboBox>(dialog, "cmbEncoding").SelectedItem = encoding;
+                Ui.Click(dialog, button);
+            });
+            Ui.Click(form, "btnFile");
+        }
+
+        static DataGridView Grid(Form form) => Ui.Get<DataGridView>(form, "dataGridView1");
+
+        static DataGridViewRow Row(Form form, string url) => Grid(form).Rows.Cast<DataGridViewRow>().First(r => (string)r.Cells["URL"].Value == url);
+
+        static void Check(frmFile form)
+        {
+            form.TimeoutPeriod = 1;
+            Ui.Click(form, "btnStart");
+            Ui.Until(() => Ui.Get<Label>(form, "lblErrorNumber").Text.StartsWith("チェック完了"));
+        }
+
+        string[] SavedUrls() => File.ReadAllLines(file).Skip(1).ToArray();
+
+        [Fact]
+        public void FileSettingLoadsEveryUrlInFileOrder()
+        {
+            using frmFile form = Open();
+            Assert.Equal(new[] { "ok", "notfound/page", "error", "redirect", "slow", null, "ok" },
+                Grid(form).Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells["URL"].Value).Select(u => u.StartsWith(server.Url) ? u.Substring(server.Url.Length) : null));
+            Assert.Equal("2", Row(form, server.Url + "ok").Cells["Duplication"].Value);
+            Assert.Equal("重複数は1件です", Ui.Get<Label>(form, "lblErrorNumber").Text);
+            Assert.True(Ui.Get<Button>(form, "btnStart").Enabled);
+        }
+
+        [Fact]
+        public void CancelledOrEmptyFileSettingKeepsTheTableAndDisablesStart()
+        {
+            using frmFile form = Open();
+            Choose(form, file, "UTF-8", "btnCancel");
+            Assert.False(Ui.Get<Button>(form, "btnStart").Enabled);
+            Assert.Equal(7, Grid(form).Rows.Count);
+            Choose(form, file, "UTF-8");
+            Choose(form, "", "UTF-8");
+            Assert.False(Ui.Get<Button>(form, "btnStart").Enabled);
+        }
+
+        [Fact]
+        public void CheckMarksEachResult()
+        {
+            using frmFile form = Open();
+            Check(form);
+            Assert.Equal(new object[] { "○", "×", "E", "R", "T", "△", "○" }, Grid(form).Rows.Cast<DataGridViewRow>().Select(r => r.Cells["Result"].Value));
+            Assert.Equal(server.Url + "ok", Row(form, server.Url + "redirect").Cells["RedirectURL"].Value);
+            Assert.Equal(Color.Aqua, Row(form, server.Url + "slow").Cells["URL"].Style.BackColor);
+            Assert.Equal("チェック完了！ 7件中1件がリンク切れ", Ui.Get<Label>(form, "lblErrorNumber").Text);
+        }
+
+        [Fact]
+        public void RemoveRewritesTheFileAsTheOptionsAndFlagsSay()
+        {
+            using frmFile form = Open("Shift_JIS");
+            form.DeleteTimeout = true;
+            form.DeleteHatena = true;
+            form.ReplaceRedirect = true;
+            Check(form);
+            Row(form, server.Refused).Cells["StayFlag"].Value = true;
+            Row(form, server.Url + "error").Cells["DeleteFlag"].Value = true;
+            Ui.Click(form, "btnRemove");
+            Assert.Equal("ブックマーク", File.ReadAllLines(file, Encoding.GetEncoding("Shift_JIS"))[0]);
+            Assert.Equal(new[] { $"<a href=\"{server.Url}ok\">OK</a>", "", "", server.Url + "ok", "", server.Refused, $"<a href=\"{server.Url}ok\">again</a>" }, SavedUrls());
+        }
+
+        [Fact]
+        public void RemoveAfterSortingRemovesTheBrokenLink()
+        {
+            using frmFile form = Open();
+            Check(form);
+            DataGridView grid = Grid(form);
+            grid.Sort(grid.Columns["Result"], System.ComponentModel.ListSortDirection.Descending);
+            Ui.Click(form, "btnRemove");
+            Assert.DoesNotContain(server.Url + "notfound/page", SavedUrls());
+            Assert.Contains(server.Url + "error", SavedUrls());
+        }
+
+        [Fact]
+        public void DuplicationKeepsTheLastCopy()
+        {
+            using frmFile form = Open();
+            Ui.Click(form, "btnDuplication");
+            Assert.Equal("<a href=\"\">OK</a>", SavedUrls()[0]);
+            Assert.Equal($"<a href=\"{server.Url}ok\">again</a>", SavedUrls()[6]);
+            Assert.Equal(6, Grid(form).Rows.Count);
+            Assert.Equal("重複数は0件です", Ui.Get<Label>(form, "lblErrorNumber").Text);
+        }
+
+        [Fact]
+        public void FlagCellsToggleAndSortingKeepsTheColours()
+        {
+            using frmFile form = Open();
+            Check(form);
+            DataGridView grid = Grid(form);
+            foreach (string column in new[] { "StayFlag", "DeleteFlag", "NotReplaceFlag" })
+            {
+                Ui.Handle(form, "dataGridView1_CellContentClick", new DataGridViewCellEventArgs(grid.Columns[column].Index, 1));
+                Assert.True((bool)grid.Rows[1].Cells[column].Value);
+            }
+            grid.Sort(grid.Columns["Result"], System.ComponentModel.ListSortDirection.Ascending);
+            Assert.Equal(Color.LightSalmon, Row(form, server.Url + "error").Cells["URL"].Style.BackColor);
+        }
+    }
+}

@@ -1,0 +1,152 @@
+using System;
+using System.Data.SQLite;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+
+namespace FavoriteLinkChecker.Tests
+{
+    public class FireFoxScreenTests : IDisposable
+    {
+        readonly TestServer server = new();
+        readonly Home home = new();
+        string database;
+
+        public void Dispose()
+        {
+            SQLiteConnection.ClearAllPools();
+            server.Dispose();
+            home.Dispose();
+        }
+
+        /// <summary>
+        /// A places.sqlite with the tables and columns the screen's SQL names: six places, the 200 page
+        /// bookmarked twice, a folder, a hidden place and a non-http place.
+        /// </summary>
+        public static void Places(string file, TestServer server)
+        {
+            Run(file, "CREATE TABLE moz_places (id INTEGER PRIMARY KEY, url TEXT, hidden INTEGER, foreign_count INTEGER);"
+                + "CREATE TABLE moz_bookmarks (id INTEGER PRIMARY KEY, type INTEGER, fk INTEGER, title TEXT);");
+            string[] urls = { server.Url + "ok", server.Url + "notfound/page", server.Url + "error", server.Url + "redirect", server.Url + "slow", server.Refused, server.Url + "hidden", "place:sort=8" };
+            string[] titles = { "OK page", "Missing page", "Server error", "Moved page", "Slow page", "Refused", "Hidden", "Recent" };
+            for (int i = 0; i < urls.Length; i++)
+            {
+                Run(file, $"INSERT INTO moz_places VALUES ({i + 1}, '{urls[i]}', {(i == 6 ? 1 : 0)}, {(i == 0 ? 2 : 1)});"
+                    + $"INSERT INTO moz_bookmarks VALUES ({i + 10}, 1, {i + 1}, '{titles[i]}');");
+            }
+            Run(file, "INSERT INTO moz_bookmarks VALUES (20, 1, 1, 'OK page again'); INSERT INTO moz_bookmarks VALUES (21, 2, NULL, 'Folder');");
+        }
+
+        static string Run(string file, string sql)
+        {
+            using SQLiteConnection conn = new("Data Source=" + file);
+            conn.Open();
+            using SQLiteCommand command = new(sql, conn);
+            return string.Join(",", Enumerable.Range(0, 1).SelectMany(_ =>
+            {
+                using SQLiteDataReader reader = command.ExecuteReader();
+                var values = new System.Collections.Generic.List<string>();
+                while (reader.Read())
+                {
+                    values.Add(string.Join("|", Enumerable.Range(0, reader.FieldCount).Select(reader.GetValue)));
+                }
+                return values;
+            }));
+        }
+
+        string Query(string sql) => Run(database, sql);
+
+        Form Open()
+        {
+            string dir = home.FireFox("default")[0];
+            database = Path.Combine(dir, "places.sqlite");
+            Places(database, server);
+            frmFireFox form = new() { Profile = new ProfileInfo { path = dir, blnBookmarksExist = true } };
+            form.Show();
+            return form;
+        }
+
+        static DataGridView Grid(Form form) => Ui.Get<DataGridView>(form, "dataGridView1");
+
+        static DataGridViewRow Row(Form form, string title) => Grid(form).Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells["MyTitle"].Value == title);
+
+        static void Check(Form form)
+        {
+            ((frmFireFox)form).TimeoutPeriod = 1;
+            Ui.Click(form, "btnStart");
+            Ui.Until(() => Ui.Get<Label>(form, "lblErrorNumber").Text.StartsWith("チェック完了"));
+        }
+
+        [Fact]
+        public void LoadListsBookmarkedHttpPlacesWithDuplicates()
+        {
+            using Form form = Open();
+            Assert.Equal(new[] { "Missing page", "Moved page", "OK page", "OK page again", "Refused", "Server error", "Slow page" },
+                Grid(form).Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells["MyTitle"].Value).OrderBy(t => t));
+            Assert.Equal("2", Row(form, "OK page again").Cells["Duplication"].Value);
+            Assert.Equal("重複数は1件です", Ui.Get<Label>(form, "lblErrorNumber").Text);
+        }
+
+        [Fact]
+        public void MissingDatabaseGivesTheScreensError()
+        {
+            using frmFireFox form = new() { Profile = new ProfileInfo { path = home.FireFox("default")[0], blnBookmarksExist = false } };
+            Ui.Messages.Clear();
+            form.Show();
+            Ui.Until(() => Ui.Messages.Count > 0);
+            Assert.Contains("FireFoxのブックマークのファイルが見つかりませんでした。", Ui.Messages[0]);
+        }
+
+        [Fact]
+        public void CheckMarksEachResult()
+        {
+            using Form form = Open();
+            Check(form);
+            Assert.Equal(new[] { "○", "×", "E", "R", "T", "△" },
+                new[] { "OK page", "Missing page", "Server error", "Moved page", "Slow page", "Refused" }.Select(t => Row(form, t).Cells["Result"].Value));
+            Assert.Equal(server.Url + "ok", Row(form, "Moved page").Cells["RedirectURL"].Value);
+            Assert.Equal(Color.LightSalmon, Row(form, "Server error").Cells["URL"].Style.BackColor);
+        }
+
+        [Fact]
+        public void RemoveDeletesBookmarksAndKeepsForeignCountInStep()
+        {
+            using Form form = Open();
+            ((frmFireFox)form).DeleteHatena = true;
+            ((frmFireFox)form).ReplaceRedirect = true;
+            Check(form);
+            Row(form, "Refused").Cells["StayFlag"].Value = true;
+            Row(form, "Slow page").Cells["DeleteFlag"].Value = true;
+            Ui.Click(form, "btnRemove");
+            Assert.Equal("1|1|3|4|6|7|8", Query("SELECT group_concat(fk, '|') FROM (SELECT fk FROM moz_bookmarks WHERE type = 1 ORDER BY fk, id)"));
+            Assert.Equal("1|2,2|0,3|1,4|1,5|0,6|1", Query("SELECT id, foreign_count FROM moz_places WHERE id <= 6"));
+            Assert.Equal(server.Url + "ok", Query("SELECT url FROM moz_places WHERE id = 4"));
+        }
+
+        [Fact]
+        public void DuplicationKeepsOneBookmarkPerUrl()
+        {
+            using Form form = Open();
+            Ui.Click(form, "btnDuplication");
+            Assert.Equal("1", Query("SELECT count(*) FROM moz_bookmarks WHERE fk = 1"));
+            Assert.Equal("1", Query("SELECT foreign_count FROM moz_places WHERE id = 1"));
+            Assert.Equal(6, Grid(form).Rows.Count);
+            Assert.Equal("重複数は0件です", Ui.Get<Label>(form, "lblErrorNumber").Text);
+        }
+
+        [Fact]
+        public void FlagCellsToggleAndSortingKeepsTheColours()
+        {
+            using Form form = Open();
+            Check(form);
+            DataGridView grid = Grid(form);
+            int column = grid.Columns["StayFlag"].Index;
+            Ui.Handle(form, "dataGridView1_CellContentClick", new DataGridViewCellEventArgs(column, 0));
+            Assert.True((bool)grid.Rows[0].Cells[column].Value);
+            grid.Sort(grid.Columns["Result"], System.ComponentModel.ListSortDirection.Ascending);
+            Assert.Equal(Color.Pink, Row(form, "Missing page").Cells["MyTitle"].Style.BackColor);
+        }
+    }
+}
