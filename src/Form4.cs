@@ -23,6 +23,7 @@ namespace FavoriteLinkChecker
         private Button btnFireFox;
         private Label lblCaution;
         private Button btnChromiumEdge;
+        private Button btnInternetExplorer;
 
         private readonly string CONST_EDGE_1 = $"Packages\\";
         private readonly string CONST_EDGE_2 = $"Microsoft.MicrosoftEdge_*";
@@ -91,6 +92,19 @@ namespace FavoriteLinkChecker
         /// <param name="e"></param>
         private void btnEdge_Click(object sender, EventArgs e)
         {
+            frmEdge fm = new();
+            fm.ShowDialog(this);
+        }
+
+        /// <summary>
+        /// IE用 処理
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void btnInternetExplorer_Click(object sender, EventArgs e)
+        {
+            Form1 fm = new();
+            fm.ShowDialog(this);
         }
 
         private void btnInfo_Click(object sender, EventArgs e)
@@ -399,6 +413,7 @@ namespace FavoriteLinkChecker
             btnFireFox = new Button();
             lblCaution = new Label();
             btnChromiumEdge = new Button();
+            btnInternetExplorer = new Button();
             SuspendLayout();
             // 
             // btnIE
@@ -443,7 +458,6 @@ namespace FavoriteLinkChecker
             btnEdge.TabIndex = 2;
             btnEdge.Text = "Old Edge用";
             btnEdge.UseVisualStyleBackColor = true;
-            btnEdge.Visible = false;
             btnEdge.Click += btnEdge_Click;
             // 
             // btnInfo
@@ -484,7 +498,7 @@ namespace FavoriteLinkChecker
             lblCaution.AutoSize = true;
             lblCaution.Font = new Font("MS UI Gothic", 16F, FontStyle.Regular, GraphicsUnit.Point);
             lblCaution.ForeColor = Color.Red;
-            lblCaution.Location = new Point(15, 136);
+            lblCaution.Location = new Point(15, 200);
             lblCaution.Margin = new Padding(4, 0, 4, 0);
             lblCaution.Name = "lblCaution";
             lblCaution.Size = new Size(63, 22);
@@ -502,11 +516,23 @@ namespace FavoriteLinkChecker
             btnChromiumEdge.UseVisualStyleBackColor = true;
             btnChromiumEdge.Click += btnChromiumEdge_Click;
             // 
+            // btnInternetExplorer
+            // 
+            btnInternetExplorer.Location = new Point(15, 143);
+            btnInternetExplorer.Margin = new Padding(4);
+            btnInternetExplorer.Name = "btnInternetExplorer";
+            btnInternetExplorer.Size = new Size(117, 38);
+            btnInternetExplorer.TabIndex = 9;
+            btnInternetExplorer.Text = "IE用";
+            btnInternetExplorer.UseVisualStyleBackColor = true;
+            btnInternetExplorer.Click += btnInternetExplorer_Click;
+            // 
             // Form4
             // 
             AutoScaleDimensions = new SizeF(7F, 15F);
             AutoScaleMode = AutoScaleMode.Font;
-            ClientSize = new Size(620, 196);
+            ClientSize = new Size(620, 260);
+            Controls.Add(btnInternetExplorer);
             Controls.Add(btnChromiumEdge);
             Controls.Add(lblCaution);
             Controls.Add(btnFireFox);

@@ -118,7 +118,6 @@ namespace FavoriteLinkChecker
             this.ckbCheckUpDirectory.TabIndex = 7;
             this.ckbCheckUpDirectory.Text = "リンク切れの時上の階層をチェック";
             this.ckbCheckUpDirectory.UseVisualStyleBackColor = true;
-            this.ckbCheckUpDirectory.Visible = false;
             // 
             // ckbHatena
             // 
@@ -130,7 +129,6 @@ namespace FavoriteLinkChecker
             this.ckbHatena.TabIndex = 5;
             this.ckbHatena.Text = "△も削除";
             this.ckbHatena.UseVisualStyleBackColor = true;
-            this.ckbHatena.Visible = false;
             // 
             // btnRemove
             // 
@@ -186,13 +184,13 @@ namespace FavoriteLinkChecker
             this.Column8,
             this.StayFlag,
             this.Column1,
-            this.RowId,
             this.Column2,
             this.Column3,
             this.Column4,
             this.Column5,
             this.Column6,
-            this.Column7});
+            this.Column7,
+            this.RowId});
             this.dataGridView1.Dock = System.Windows.Forms.DockStyle.Fill;
             this.dataGridView1.Location = new System.Drawing.Point(0, 75);
             this.dataGridView1.Name = "dataGridView1";

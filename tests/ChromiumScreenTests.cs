@@ -218,5 +218,36 @@ namespace FavoriteLinkChecker.Tests
             Assert.Equal(Color.Aqua, Row(form, "Slow page").Cells["MyTitle"].Style.BackColor);
             Assert.Equal(Color.LightYellow, Row(form, "Refused").Cells["MyTitle"].Style.BackColor);
         }
+    
+        [Fact]
+        public void OptionsSetInTheDialogAreShownAgainAndFollowedByCheckAndRemoval()
+        {
+            using Form form = Open(typeof(Form3));
+            Ui.When<frmOption>(o =>
+            {
+                Ui.Get<NumericUpDown>(o, "nudTimeout").Value = 1;
+                Ui.Get<CheckBox>(o, "ckbCheckUpDirectory").Checked = true;
+                Ui.Get<CheckBox>(o, "ckbHatena").Checked = true;
+                Ui.Click(o, "btnOK");
+            });
+            Ui.Click(form, "btnOption");
+            string shown = null;
+            Ui.When<frmOption>(o =>
+            {
+                shown = string.Join(",", Ui.Get<NumericUpDown>(o, "nudTimeout").Value, Ui.Get<CheckBox>(o, "ckbCheckUpDirectory").Checked,
+                    Ui.Get<CheckBox>(o, "ckbHatena").Checked, Ui.Get<CheckBox>(o, "ckbError").Checked);
+                Ui.Get<CheckBox>(o, "ckbError").Checked = true;
+                Ui.Click(o, "btnCancel");
+            });
+            Ui.Click(form, "btnOption");
+            Assert.Equal("1,True,True,False", shown);
+            Ui.Click(form, "btnStart");
+            Ui.Until(() => Ui.Get<Label>(form, "lblErrorNumber").Text.StartsWith("チェック完了"));
+            Assert.Equal("T", Cell(form, "Slow page", "Result"));
+            Assert.Equal(server.Url.TrimEnd('/'), Cell(form, "Missing page", "UpURL"));
+            Ui.Click(form, "btnRemove");
+            Assert.DoesNotContain("Refused|" + server.Refused, Saved());
+            Assert.Contains("Server error|" + server.Url + "error", Saved());
+        }
     }
 }

@@ -105,5 +105,36 @@ namespace FavoriteLinkChecker.Tests
             Assert.Equal(0, listed);
             Assert.Equal(2, opened);
         }
+    
+        [Fact]
+        public void IeButtonOpensTheIeScreenWithItsEmptyList()
+        {
+            using Form4 form4 = new();
+            form4.Show();
+            (int Rows, bool Start, bool Close) seen = default;
+            Ui.When<Form1>(f =>
+            {
+                seen = (Ui.Get<DataGridView>(f, "dataGridView1").Rows.Count, Ui.Get<Button>(f, "btnStart").Enabled, Ui.Get<Button>(f, "btnClose").Enabled);
+                Ui.Click(f, "btnClose");
+            });
+            Ui.Click(form4, "btnInternetExplorer");
+            Assert.Equal((0, true, true), seen);
+        }
+
+        [Fact]
+        public void OldEdgeButtonOpensTheOldEdgeScreen()
+        {
+            home.Edge(("Example", "http://example.invalid/", false, false));
+            using Form4 form4 = new();
+            form4.Show();
+            int rows = -1;
+            Ui.When<frmEdge>(f =>
+            {
+                rows = Ui.Get<DataGridView>(f, "dataGridView1").Rows.Count;
+                Ui.Click(f, "btnClose");
+            });
+            Ui.Click(form4, "btnEdge");
+            Assert.Equal(1, rows);
+        }
     }
 }

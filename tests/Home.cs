@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text;
 
 namespace FavoriteLinkChecker.Tests
 {
@@ -54,6 +55,22 @@ namespace FavoriteLinkChecker.Tests
             File.WriteAllText(Path.Combine(root, "profiles.ini"), "[General]\nStartWithLastProfile=1\n\n" + string.Concat(names.Select((name, i) =>
                 $"[Profile{i}]\nName={name}\nIsRelative=1\nPath=Profiles/{i}.{name}\n\n")));
             return names.Select((name, i) => Directory.CreateDirectory(Path.Combine(root, "Profiles", $"{i}.{name}")).FullName).ToArray();
+        }
+
+        /// <summary>
+        /// Writes old Edge's spartan.edb in the ESENT stand-in's format (see README): one Favorites record
+        /// per entry, flags as one byte, texts in UTF-16LE. Returns the database path.
+        /// </summary>
+        public string Edge(params (string Title, string Url, bool Deleted, bool Folder)[] favorites)
+        {
+            string dir = Path.Combine(Data, "Packages", "Microsoft.MicrosoftEdge_8wekyb3d8bbwe", "AC", "MicrosoftEdge", "User", "Default", "DataStore", "Data", "nouser1", "120712-0049", "DBStore");
+            Directory.CreateDirectory(dir);
+            static string Hex(byte[] bytes) => BitConverter.ToString(bytes).Replace("-", "");
+            string database = Path.Combine(dir, "spartan.edb");
+            File.WriteAllText(database, "[Favorites]\nRowId\tIsDeleted\tIsFolder\tTitle\tURL\tDateUpdated\n" + string.Concat(favorites.Select((f, i) =>
+                string.Join("\t", Hex(BitConverter.GetBytes(i + 1)), f.Deleted ? "FF" : "00", f.Folder ? "FF" : "00",
+                    Hex(Encoding.Unicode.GetBytes(f.Title)), Hex(Encoding.Unicode.GetBytes(f.Url)), "") + "\n")));
+            return database;
         }
 
         public void Dispose()

@@ -20,6 +20,13 @@ namespace FavoriteLinkChecker.Tests
         /// <summary>An address where nothing listens, so the connection is refused.</summary>
         public string Refused { get; } = $"http://127.0.0.1:{FreePort()}/refused";
 
+        static TestServer()
+        {
+            // The checks block pool threads on locks and Invoke; with the pool's two threads per core a
+            // page would wait for a thread longer than the 1-second timeout.
+            ThreadPool.SetMinThreads(64, 64);
+        }
+
         public TestServer()
         {
             listener.Prefixes.Add(Url);
@@ -49,11 +56,11 @@ namespace FavoriteLinkChecker.Tests
                 {
                     return;
                 }
-                _ = Task.Run(() => Answer(context));
+                _ = Answer(context);
             }
         }
 
-        void Answer(HttpListenerContext context)
+        async Task Answer(HttpListenerContext context)
         {
             string path = context.Request.Url.AbsolutePath;
             HttpListenerResponse response = context.Response;
@@ -73,7 +80,7 @@ namespace FavoriteLinkChecker.Tests
             }
             else if (path.StartsWith("/slow"))
             {
-                Thread.Sleep(3000);
+                await Task.Delay(3000);
             }
             try
             {
