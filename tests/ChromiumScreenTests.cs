@@ -249,5 +249,34 @@ namespace FavoriteLinkChecker.Tests
             Assert.DoesNotContain("Refused|" + server.Refused, Saved());
             Assert.Contains("Server error|" + server.Url + "error", Saved());
         }
+    
+        [Fact]
+        public void VivaldiHandsAClickedUrlToItsBrowser()
+        {
+            using Form form = Open(typeof(frmVivaldi));
+            string browser = Path.Combine(home.Data, "Vivaldi", "Application", "vivaldi.exe");
+            Directory.CreateDirectory(Path.GetDirectoryName(browser));
+            File.Copy(Path.Combine(Stubs, "xdg-open"), browser);
+            string log = Path.Combine(home.Root, "opened.log");
+            Environment.SetEnvironmentVariable("XDG_OPEN_LOG", log);
+            DataGridView grid = Grid(form);
+            Ui.Handle(form, "dataGridView1_CellContentClick", new DataGridViewCellEventArgs(grid.Columns["URL"].Index, Row(form, "Missing page").Index));
+            Ui.Until(() => File.Exists(log));
+            Assert.Equal(server.Url + "notfound/page", File.ReadAllText(log).Trim());
+        }
+
+        /// <summary>The repository's stubs folder, found upwards from the test assembly.</summary>
+        static string Stubs
+        {
+            get
+            {
+                string dir = AppDomain.CurrentDomain.BaseDirectory;
+                while (!Directory.Exists(Path.Combine(dir, "stubs")))
+                {
+                    dir = Path.GetDirectoryName(dir);
+                }
+                return Path.Combine(dir, "stubs");
+            }
+        }
     }
 }
