@@ -300,7 +300,7 @@ namespace FavoriteLinkChecker
             string strTitle = string.Empty;
             string strOriginTitle = string.Empty;
 
-            using (HttpClient client = new HttpClient(handler))
+            using (HttpClient client = new HttpClient(handler, false))
             {
                 // TimeoutPeriod is in seconds and must be positive; HttpClient rejects a zero or
                 // negative Timeout.
@@ -378,7 +378,7 @@ namespace FavoriteLinkChecker
                                     else
                                     {
                                         //上の階層のURLをチェック
-                                        using (HttpClient client2 = new HttpClient(handler))
+                                        using (HttpClient client2 = new HttpClient(handler, false))
                                         {
                                             client2.Timeout = TimeSpan.FromSeconds(TimeoutPeriod);
 
@@ -599,7 +599,7 @@ namespace FavoriteLinkChecker
                                     {
                                         //上の階層のURLをチェック
                                         HttpResponseMessage res2 = null;
-                                        using (HttpClient client2 = new HttpClient(handler))
+                                        using (HttpClient client2 = new HttpClient(handler, false))
                                         {
                                             client2.Timeout = TimeSpan.FromSeconds(TimeoutPeriod);
                                             try
@@ -724,7 +724,7 @@ namespace FavoriteLinkChecker
                                 upURL = url;
                                 upURL = upURL.Replace("http://", "https://");
 
-                                using (HttpClient client2 = new HttpClient(handler))
+                                using (HttpClient client2 = new HttpClient(handler, false))
                                 {
                                     client2.Timeout = TimeSpan.FromSeconds(TimeoutPeriod);
 

@@ -849,7 +849,7 @@ namespace FavoriteLinkChecker
                         if (url.StartsWith(@"http://"))
                         {
                             urlUpper = url;
-                            urlUpper.Replace("http://", "https://");
+                            urlUpper = urlUpper.Replace("http://", "https://");
                             using (HttpClient httpClientUp = new HttpClient(handler, false))
                             {
                                 httpClientUp.Timeout = TimeSpan.FromSeconds(TimeoutPeriod);

@@ -28,7 +28,7 @@ namespace FavoriteLinkChecker.Tests
         /// <summary>Seven bookmarks, one of each result and the 200 page twice, one of them in a sub-folder.</summary>
         string Bookmarks() =>
             "{\n   \"checksum\": \"0\",\n   \"roots\": {\n      \"bookmark_bar\": {\n         \"children\": [ "
-            + string.Join(", ", Item(5, "OK page", server.Url + "ok"), Item(6, "Missing page", server.Url + "notfound/page"),
+            + string.Join(", ", Item(5, "OK page", server.Url + "ok"), Item(6, "Missing page", server.Url + "docs/notfound/"),
                 Item(7, "Server error", server.Url + "error"), Item(8, "Moved page", server.Url + "redirect"))
             + " ],\n         \"id\": \"1\",\n         \"name\": \"Bookmarks bar\",\n         \"type\": \"folder\"\n      },\n"
             + "      \"other\": {\n         \"children\": [ {\n            \"children\": [ "
@@ -80,7 +80,7 @@ namespace FavoriteLinkChecker.Tests
             using Form form = Open(screen);
             Assert.Equal(new[] { "OK page", "Missing page", "Server error", "Moved page", "Slow page", "Refused", "OK page again" },
                 Grid(form).Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells["MyTitle"].Value));
-            Assert.Equal(server.Url + "notfound/page", Cell(form, "Missing page", "URL"));
+            Assert.Equal(server.Url + "docs/notfound/", Cell(form, "Missing page", "URL"));
             Assert.Equal("2", Cell(form, "OK page again", "Duplication"));
             Assert.Equal("1", Cell(form, "Refused", "Duplication"));
             Assert.Equal("重複数は1件です", Ui.Get<Label>(form, "lblErrorNumber").Text);
@@ -113,6 +113,7 @@ namespace FavoriteLinkChecker.Tests
             Assert.Equal(server.Url + "ok", Cell(form, "Moved page", "RedirectURL"));
             Assert.Equal("T", Cell(form, "Slow page", "Result"));
             Assert.Equal("△", Cell(form, "Refused", "Result"));
+            Assert.Equal(server.Refused.Replace("http://", "https://"), Cell(form, "Refused", "UpURL"));
             Assert.Equal("チェック完了！ 7件中1件がリンク切れ", Ui.Get<Label>(form, "lblErrorNumber").Text);
             Assert.Equal(7, Ui.Get<ProgressBar>(form, "prgBar").Value);
             Assert.Equal(Color.Pink, Row(form, "Missing page").Cells["URL"].Style.BackColor);
@@ -127,8 +128,9 @@ namespace FavoriteLinkChecker.Tests
             using Form form = Open(screen);
             screen.GetProperty("CheckUpDirectory").SetValue(form, true);
             Check(form);
-            Assert.Equal(server.Url.TrimEnd('/'), Cell(form, "Missing page", "UpURL"));
-            Assert.NotEqual("", Cell(form, "Missing page", "UpResult"));
+            Assert.Equal(server.Url + "docs", Cell(form, "Missing page", "UpURL"));
+            Assert.Equal("○", Cell(form, "Missing page", "UpResult"));
+            Assert.Equal("Test page", Cell(form, "Missing page", "UpTitle"));
             Assert.Equal("", Cell(form, "OK page", "UpResult"));
         }
 
@@ -244,7 +246,7 @@ namespace FavoriteLinkChecker.Tests
             Ui.Click(form, "btnStart");
             Ui.Until(() => Ui.Get<Label>(form, "lblErrorNumber").Text.StartsWith("チェック完了"));
             Assert.Equal("T", Cell(form, "Slow page", "Result"));
-            Assert.Equal(server.Url.TrimEnd('/'), Cell(form, "Missing page", "UpURL"));
+            Assert.Equal(server.Url + "docs", Cell(form, "Missing page", "UpURL"));
             Ui.Click(form, "btnRemove");
             Assert.DoesNotContain("Refused|" + server.Refused, Saved());
             Assert.Contains("Server error|" + server.Url + "error", Saved());
@@ -262,7 +264,7 @@ namespace FavoriteLinkChecker.Tests
             DataGridView grid = Grid(form);
             Ui.Handle(form, "dataGridView1_CellContentClick", new DataGridViewCellEventArgs(grid.Columns["URL"].Index, Row(form, "Missing page").Index));
             Ui.Until(() => File.Exists(log));
-            Assert.Equal(server.Url + "notfound/page", File.ReadAllText(log).Trim());
+            Assert.Equal(server.Url + "docs/notfound/", File.ReadAllText(log).Trim());
         }
 
         /// <summary>The repository's stubs folder, found upwards from the test assembly.</summary>

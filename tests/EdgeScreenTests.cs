@@ -24,7 +24,7 @@ namespace FavoriteLinkChecker.Tests
 
         frmEdge Open()
         {
-            database = home.Edge(("OK page", server.Url + "ok", false, false), ("Missing page", server.Url + "notfound/page", false, false),
+            database = home.Edge(("OK page", server.Url + "ok", false, false), ("Missing page", server.Url + "docs/notfound/", false, false),
                 ("Server error", server.Url + "error", false, false), ("Moved page", server.Url + "redirect", false, false),
                 ("Slow page", server.Url + "slow", false, false), ("Refused", server.Refused, false, false),
                 ("OK page again", server.Url + "ok", false, false), ("Deleted", server.Url + "deleted", true, false), ("Folder", "", false, true));
@@ -81,6 +81,7 @@ namespace FavoriteLinkChecker.Tests
             Check(form);
             Assert.Equal(new object[] { "○", "×", "E", "R", "T", "△", "○" }, Grid(form).Rows.Cast<DataGridViewRow>().Select(r => Cell(r, "Result").Value));
             Assert.Equal(server.Url + "ok", Cell(Row(form, "Moved page"), "RedirectURL").Value);
+            Assert.Equal(server.Refused.Replace("http://", "https://"), Cell(Row(form, "Refused"), "UpURL").Value);
             Assert.Equal(Color.Pink, Cell(Row(form, "Missing page"), "URL").Style.BackColor);
             Assert.Equal("チェック完了！ 7件中1件がリンク切れ", Ui.Get<Label>(form, "lblErrorNumber").Text);
         }
@@ -92,8 +93,9 @@ namespace FavoriteLinkChecker.Tests
             Assert.True(Ui.Get<CheckBox>(form, "ckbCheckUpDirectory").Visible);
             Ui.Get<CheckBox>(form, "ckbCheckUpDirectory").Checked = true;
             Check(form);
-            Assert.Equal(server.Url.TrimEnd('/'), Cell(Row(form, "Missing page"), "UpURL").Value);
-            Assert.NotEqual("", Cell(Row(form, "Missing page"), "UpResult").Value);
+            Assert.Equal(server.Url + "docs", Cell(Row(form, "Missing page"), "UpURL").Value);
+            Assert.Equal("○", Cell(Row(form, "Missing page"), "UpResult").Value);
+            Assert.Equal("Test page", Cell(Row(form, "Missing page"), "UpTitle").Value);
         }
 
         [Fact]

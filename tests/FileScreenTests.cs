@@ -20,7 +20,7 @@ namespace FavoriteLinkChecker.Tests
         }
 
         string Text() =>
-            $"ブックマーク\n<a href=\"{server.Url}ok\">OK</a>\n{server.Url}notfound/page\n{server.Url}error\n{server.Url}redirect\n"
+            $"ブックマーク\n<a href=\"{server.Url}ok\">OK</a>\n{server.Url}docs/notfound/\n{server.Url}error\n{server.Url}redirect\n"
             + $"{server.Url}slow\n{server.Refused}\n<a href=\"{server.Url}ok\">again</a>\n";
 
         /// <summary>Opens the file screen and loads the file through ファイル選択 and the file setting dialog.</summary>
@@ -61,7 +61,7 @@ namespace FavoriteLinkChecker.Tests
         public void FileSettingLoadsEveryUrlInFileOrder()
         {
             using frmFile form = Open();
-            Assert.Equal(new[] { "ok", "notfound/page", "error", "redirect", "slow", null, "ok" },
+            Assert.Equal(new[] { "ok", "docs/notfound/", "error", "redirect", "slow", null, "ok" },
                 Grid(form).Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells["URL"].Value).Select(u => u.StartsWith(server.Url) ? u.Substring(server.Url.Length) : null));
             Assert.Equal("2", Row(form, server.Url + "ok").Cells["Duplication"].Value);
             Assert.Equal("重複数は1件です", Ui.Get<Label>(form, "lblErrorNumber").Text);
@@ -88,7 +88,17 @@ namespace FavoriteLinkChecker.Tests
             Assert.Equal(new object[] { "○", "×", "E", "R", "T", "△", "○" }, Grid(form).Rows.Cast<DataGridViewRow>().Select(r => r.Cells["Result"].Value));
             Assert.Equal(server.Url + "ok", Row(form, server.Url + "redirect").Cells["RedirectURL"].Value);
             Assert.Equal(Color.Aqua, Row(form, server.Url + "slow").Cells["URL"].Style.BackColor);
+            Assert.Equal(server.Refused.Replace("http://", "https://"), Row(form, server.Refused).Cells["UpURL"].Value);
             Assert.Equal("チェック完了！ 7件中1件がリンク切れ", Ui.Get<Label>(form, "lblErrorNumber").Text);
+        }
+
+        [Fact]
+        public void ParentDirectoryOptionFillsTheParentColumns()
+        {
+            using frmFile form = Open();
+            form.CheckUpDirectory = true;
+            Check(form);
+            Assert.Equal(new object[] { server.Url + "docs", "○", "Test page" }, new[] { "UpURL", "UpResult", "UpTitle" }.Select(c => Row(form, server.Url + "docs/notfound/").Cells[c].Value));
         }
 
         [Fact]
@@ -114,7 +124,7 @@ namespace FavoriteLinkChecker.Tests
             DataGridView grid = Grid(form);
             grid.Sort(grid.Columns["Result"], System.ComponentModel.ListSortDirection.Descending);
             Ui.Click(form, "btnRemove");
-            Assert.DoesNotContain(server.Url + "notfound/page", SavedUrls());
+            Assert.DoesNotContain(server.Url + "docs/notfound/", SavedUrls());
             Assert.Contains(server.Url + "error", SavedUrls());
         }
 

@@ -29,7 +29,7 @@ namespace FavoriteLinkChecker.Tests
         {
             Run(file, "CREATE TABLE moz_places (id INTEGER PRIMARY KEY, url TEXT, hidden INTEGER, foreign_count INTEGER);"
                 + "CREATE TABLE moz_bookmarks (id INTEGER PRIMARY KEY, type INTEGER, fk INTEGER, title TEXT);");
-            string[] urls = { server.Url + "ok", server.Url + "notfound/page", server.Url + "error", server.Url + "redirect", server.Url + "slow", server.Refused, server.Url + "hidden", "place:sort=8" };
+            string[] urls = { server.Url + "ok", server.Url + "docs/notfound/", server.Url + "error", server.Url + "redirect", server.Url + "slow", server.Refused, server.Url + "hidden", "place:sort=8" };
             string[] titles = { "OK page", "Missing page", "Server error", "Moved page", "Slow page", "Refused", "Hidden", "Recent" };
             for (int i = 0; i < urls.Length; i++)
             {
@@ -107,7 +107,17 @@ namespace FavoriteLinkChecker.Tests
             Assert.Equal(new[] { "○", "×", "E", "R", "T", "△" },
                 new[] { "OK page", "Missing page", "Server error", "Moved page", "Slow page", "Refused" }.Select(t => Row(form, t).Cells["Result"].Value));
             Assert.Equal(server.Url + "ok", Row(form, "Moved page").Cells["RedirectURL"].Value);
+            Assert.Equal(server.Refused.Replace("http://", "https://"), Row(form, "Refused").Cells["UpURL"].Value);
             Assert.Equal(Color.LightSalmon, Row(form, "Server error").Cells["URL"].Style.BackColor);
+        }
+
+        [Fact]
+        public void ParentDirectoryOptionFillsTheParentColumns()
+        {
+            using Form form = Open();
+            ((frmFireFox)form).CheckUpDirectory = true;
+            Check(form);
+            Assert.Equal(new object[] { server.Url + "docs", "○", "Test page" }, new[] { "UpURL", "UpResult", "UpTitle" }.Select(c => Row(form, "Missing page").Cells[c].Value));
         }
 
         [Fact]

@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 namespace FavoriteLinkChecker.Tests
 {
     /// <summary>
-    /// A local web server for the link checks: /notfound* answers 404, /error* 500, /redirect* a 302 to
+    /// A local web server for the link checks: a path with /notfound answers 404, /error* 500, /redirect* a 302 to
     /// /ok, /slow* a page after 3 seconds, and every other path a 200 page with a title.
     /// </summary>
     public sealed class TestServer : IDisposable
@@ -65,7 +65,7 @@ namespace FavoriteLinkChecker.Tests
             string path = context.Request.Url.AbsolutePath;
             HttpListenerResponse response = context.Response;
             string body = "<html><head><title>Test page</title></head><body>ok</body></html>";
-            if (path.StartsWith("/notfound"))
+            if (path.Contains("/notfound"))
             {
                 response.StatusCode = 404;
             }
