@@ -99,6 +99,16 @@ namespace FavoriteLinkChecker.Tests
         }
 
         [Fact]
+        public void CancelGivesTheControlsBackWhileAPageIsSlow()
+        {
+            using Form form = Open();
+            Ui.Click(form, "btnStart");
+            Ui.Click(form, "btnCancel");
+            Ui.Until(() => Ui.Get<Button>(form, "btnClose").Enabled, 2);
+            Assert.Equal("", Cell(Row(form, "Slow page"), "Result").Value.ToString());
+        }
+
+        [Fact]
         public void RemoveFlagsBrokenRecordsAsDeleted()
         {
             using frmEdge form = Open();

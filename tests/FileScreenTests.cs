@@ -102,6 +102,16 @@ namespace FavoriteLinkChecker.Tests
         }
 
         [Fact]
+        public void CancelGivesTheControlsBackWhileAPageIsSlow()
+        {
+            using Form form = Open();
+            Ui.Click(form, "btnStart");
+            Ui.Click(form, "btnCancel");
+            Ui.Until(() => Ui.Get<Button>(form, "btnClose").Enabled, 2);
+            Assert.Equal("", Row(form, server.Url + "slow").Cells["Result"].Value.ToString());
+        }
+
+        [Fact]
         public void RemoveRewritesTheFileAsTheOptionsAndFlagsSay()
         {
             using frmFile form = Open("Shift_JIS");

@@ -121,6 +121,16 @@ namespace FavoriteLinkChecker.Tests
         }
 
         [Fact]
+        public void CancelGivesTheControlsBackWhileAPageIsSlow()
+        {
+            using Form form = Open();
+            Ui.Click(form, "btnStart");
+            Ui.Click(form, "btnCancel");
+            Ui.Until(() => Ui.Get<Button>(form, "btnClose").Enabled, 2);
+            Assert.Equal("", Row(form, "Slow page").Cells["Result"].Value.ToString());
+        }
+
+        [Fact]
         public void RemoveDeletesBookmarksAndKeepsForeignCountInStep()
         {
             using Form form = Open();

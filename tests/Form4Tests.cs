@@ -53,8 +53,8 @@ namespace FavoriteLinkChecker.Tests
             {
                 seen.Path = ((ProfileInfo)screen.GetProperty("Profile").GetValue(opened)).path;
                 seen.Rows = Ui.Get<DataGridView>(opened, "dataGridView1").Rows.Count;
-                opened.Close();
-                dialog.Close();
+                Ui.Click(opened, "btnClose");
+                Ui.Click(dialog, "btnClose");
             });
             Ui.Click(form4, button);
             return seen;
