@@ -50,18 +50,9 @@ namespace FavoriteLinkChecker.Tests
             return form;
         }
 
-        static DataGridView Grid(Form form) => Ui.Get<DataGridView>(form, "dataGridView1");
-
-        static DataGridViewRow Row(Form form, string title) => Grid(form).Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells["MyTitle"].Value == title);
+        static DataGridViewRow Row(Form form, string title) => Ui.Grid(form).Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells["MyTitle"].Value == title);
 
         static string Cell(Form form, string title, string column) => Row(form, title).Cells[column].Value.ToString();
-
-        static void Check(Form form)
-        {
-            form.GetType().GetProperty("TimeoutPeriod").SetValue(form, 1);
-            Ui.Click(form, "btnStart");
-            Ui.Until(() => Ui.Get<Label>(form, "lblErrorNumber").Text.StartsWith("チェック完了"));
-        }
 
         /// <summary>The saved bookmarks as "name|url", in file order; the file must be valid JSON.</summary>
         string[] Saved() => JsonDocument.Parse(File.ReadAllText(Path.Combine(profileDir, "Bookmarks"))).RootElement.GetProperty("roots")
@@ -79,7 +70,7 @@ namespace FavoriteLinkChecker.Tests
         {
             using Form form = Open(screen);
             Assert.Equal(new[] { "OK page", "Missing page", "Server error", "Moved page", "Slow page", "Refused", "OK page again" },
-                Grid(form).Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells["MyTitle"].Value));
+                Ui.Grid(form).Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells["MyTitle"].Value));
             Assert.Equal(server.Url + "docs/notfound/", Cell(form, "Missing page", "URL"));
             Assert.Equal("2", Cell(form, "OK page again", "Duplication"));
             Assert.Equal("1", Cell(form, "Refused", "Duplication"));
@@ -105,7 +96,7 @@ namespace FavoriteLinkChecker.Tests
         public void CheckMarksEachResultAndColoursTheRows(Type screen)
         {
             using Form form = Open(screen);
-            Check(form);
+            Ui.Check(form, 1);
             Assert.Equal("○", Cell(form, "OK page", "Result"));
             Assert.Equal("×", Cell(form, "Missing page", "Result"));
             Assert.Equal("E", Cell(form, "Server error", "Result"));
@@ -127,7 +118,7 @@ namespace FavoriteLinkChecker.Tests
         {
             using Form form = Open(screen);
             screen.GetProperty("CheckUpDirectory").SetValue(form, true);
-            Check(form);
+            Ui.Check(form, 1);
             Assert.Equal(server.Url + "docs", Cell(form, "Missing page", "UpURL"));
             Assert.Equal("○", Cell(form, "Missing page", "UpResult"));
             Assert.Equal("Test page", Cell(form, "Missing page", "UpTitle"));
@@ -139,9 +130,7 @@ namespace FavoriteLinkChecker.Tests
         public void CancelGivesTheControlsBackWhileAPageIsSlow(Type screen)
         {
             using Form form = Open(screen);
-            Ui.Click(form, "btnStart");
-            Ui.Click(form, "btnCancel");
-            Ui.Until(() => Ui.Get<Button>(form, "btnClose").Enabled, 2);
+            Ui.StartAndCancel(form);
             Assert.Equal("", Cell(form, "Slow page", "Result"));
             Assert.True(Ui.Get<Button>(form, "btnRemove").Enabled);
         }
@@ -151,7 +140,7 @@ namespace FavoriteLinkChecker.Tests
         public void RemoveDropsBrokenLinksOnly(Type screen)
         {
             using Form form = Open(screen);
-            Check(form);
+            Ui.Check(form, 1);
             Ui.Click(form, "btnRemove");
             Assert.Equal(new[] { "OK page", "Server error", "Moved page", "Slow page", "Refused", "OK page again" },
                 Saved().Select(b => b.Split('|')[0]));
@@ -167,7 +156,7 @@ namespace FavoriteLinkChecker.Tests
             {
                 screen.GetProperty(option).SetValue(form, true);
             }
-            Check(form);
+            Ui.Check(form, 1);
             Row(form, "Server error").Cells["StayFlag"].Value = true;
             Row(form, "OK page again").Cells["DeleteFlag"].Value = true;
             Row(form, "Refused").Cells["StayFlag"].Value = true;
@@ -183,7 +172,7 @@ namespace FavoriteLinkChecker.Tests
         {
             using Form form = Open(screen);
             screen.GetProperty("ReplaceRedirect").SetValue(form, true);
-            Check(form);
+            Ui.Check(form, 1);
             Row(form, "Moved page").Cells["NotReplaceFlag"].Value = true;
             Ui.Click(form, "btnRemove");
             Assert.Contains("Moved page|" + server.Url + "redirect", Saved());
@@ -197,7 +186,7 @@ namespace FavoriteLinkChecker.Tests
             Ui.Click(form, "btnDuplication");
             Assert.Equal(new[] { "Missing page", "Server error", "Moved page", "Slow page", "Refused", "OK page again" },
                 Saved().Select(b => b.Split('|')[0]));
-            Assert.Equal(6, Grid(form).Rows.Count);
+            Assert.Equal(6, Ui.Grid(form).Rows.Count);
             Assert.Equal("重複数は0件です", Ui.Get<Label>(form, "lblErrorNumber").Text);
         }
 
@@ -206,8 +195,8 @@ namespace FavoriteLinkChecker.Tests
         public void FlagCellsToggleAndSortingKeepsTheColours(Type screen)
         {
             using Form form = Open(screen);
-            Check(form);
-            DataGridView grid = Grid(form);
+            Ui.Check(form, 1);
+            DataGridView grid = Ui.Grid(form);
             foreach (string column in new[] { "StayFlag", "DeleteFlag", "NotReplaceFlag" })
             {
                 Ui.Handle(form, "dataGridView1_CellContentClick", new DataGridViewCellEventArgs(grid.Columns[column].Index, 0));
@@ -261,7 +250,7 @@ namespace FavoriteLinkChecker.Tests
             File.Copy(Path.Combine(Stubs, "xdg-open"), browser);
             string log = Path.Combine(home.Root, "opened.log");
             Environment.SetEnvironmentVariable("XDG_OPEN_LOG", log);
-            DataGridView grid = Grid(form);
+            DataGridView grid = Ui.Grid(form);
             Ui.Handle(form, "dataGridView1_CellContentClick", new DataGridViewCellEventArgs(grid.Columns["URL"].Index, Row(form, "Missing page").Index));
             Ui.Until(() => File.Exists(log));
             Assert.Equal(server.Url + "docs/notfound/", File.ReadAllText(log).Trim());

@@ -33,20 +33,11 @@ namespace FavoriteLinkChecker.Tests
             return form;
         }
 
-        static DataGridView Grid(Form form) => Ui.Get<DataGridView>(form, "dataGridView1");
-
         /// <summary>The cell bound to a table column; the grid's own column names differ from those.</summary>
         static DataGridViewCell Cell(DataGridViewRow row, string column) =>
             row.Cells[row.DataGridView.Columns.Cast<DataGridViewColumn>().First(c => c.DataPropertyName == column).Index];
 
-        static DataGridViewRow Row(Form form, string title) => Grid(form).Rows.Cast<DataGridViewRow>().Single(r => (string)Cell(r, "Title").Value == title);
-
-        static void Check(frmEdge form)
-        {
-            form.TimeoutPeriod = 1000;
-            Ui.Click(form, "btnStart");
-            Ui.Until(() => Ui.Get<Label>(form, "lblErrorNumber").Text.StartsWith("チェック完了"));
-        }
+        static DataGridViewRow Row(Form form, string title) => Ui.Grid(form).Rows.Cast<DataGridViewRow>().Single(r => (string)Cell(r, "Title").Value == title);
 
         /// <summary>The records of the database as "title|deleted" (deleted: the IsDeleted byte, and whether DateUpdated is set).</summary>
         string[] Saved() => File.ReadAllLines(database).Skip(2).Select(line => line.Split('\t')).Select(c =>
@@ -58,7 +49,7 @@ namespace FavoriteLinkChecker.Tests
         {
             using frmEdge form = Open();
             Assert.Equal(new[] { "OK page", "Missing page", "Server error", "Moved page", "Slow page", "Refused", "OK page again" },
-                Grid(form).Rows.Cast<DataGridViewRow>().Select(r => (string)Cell(r, "Title").Value));
+                Ui.Grid(form).Rows.Cast<DataGridViewRow>().Select(r => (string)Cell(r, "Title").Value));
             Assert.Equal("2", Cell(Row(form, "OK page"), "Duplication").Value);
             Assert.Equal("重複数は1件です", Ui.Get<Label>(form, "lblErrorNumber").Text);
         }
@@ -78,8 +69,8 @@ namespace FavoriteLinkChecker.Tests
         public void CheckMarksEachResult()
         {
             using frmEdge form = Open();
-            Check(form);
-            Assert.Equal(new object[] { "○", "×", "E", "R", "T", "△", "○" }, Grid(form).Rows.Cast<DataGridViewRow>().Select(r => Cell(r, "Result").Value));
+            Ui.Check(form, 1000);
+            Assert.Equal(new object[] { "○", "×", "E", "R", "T", "△", "○" }, Ui.Grid(form).Rows.Cast<DataGridViewRow>().Select(r => Cell(r, "Result").Value));
             Assert.Equal(server.Url + "ok", Cell(Row(form, "Moved page"), "RedirectURL").Value);
             Assert.Equal(server.Refused.Replace("http://", "https://"), Cell(Row(form, "Refused"), "UpURL").Value);
             Assert.Equal(Color.Pink, Cell(Row(form, "Missing page"), "URL").Style.BackColor);
@@ -92,7 +83,7 @@ namespace FavoriteLinkChecker.Tests
             using frmEdge form = Open();
             Assert.True(Ui.Get<CheckBox>(form, "ckbCheckUpDirectory").Visible);
             Ui.Get<CheckBox>(form, "ckbCheckUpDirectory").Checked = true;
-            Check(form);
+            Ui.Check(form, 1000);
             Assert.Equal(server.Url + "docs", Cell(Row(form, "Missing page"), "UpURL").Value);
             Assert.Equal("○", Cell(Row(form, "Missing page"), "UpResult").Value);
             Assert.Equal("Test page", Cell(Row(form, "Missing page"), "UpTitle").Value);
@@ -102,9 +93,7 @@ namespace FavoriteLinkChecker.Tests
         public void CancelGivesTheControlsBackWhileAPageIsSlow()
         {
             using Form form = Open();
-            Ui.Click(form, "btnStart");
-            Ui.Click(form, "btnCancel");
-            Ui.Until(() => Ui.Get<Button>(form, "btnClose").Enabled, 2);
+            Ui.StartAndCancel(form);
             Assert.Equal("", Cell(Row(form, "Slow page"), "Result").Value.ToString());
         }
 
@@ -112,7 +101,7 @@ namespace FavoriteLinkChecker.Tests
         public void RemoveFlagsBrokenRecordsAsDeleted()
         {
             using frmEdge form = Open();
-            Check(form);
+            Ui.Check(form, 1000);
             Assert.True(Ui.Get<CheckBox>(form, "ckbHatena").Visible);
             Ui.Get<CheckBox>(form, "ckbHatena").Checked = true;
             Ui.Click(form, "btnRemove");
@@ -123,7 +112,7 @@ namespace FavoriteLinkChecker.Tests
         public void StayFlagKeepsABrokenRecord()
         {
             using frmEdge form = Open();
-            Check(form);
+            Ui.Check(form, 1000);
             Ui.Handle(form, "dataGridView1_CellContentClick", new DataGridViewCellEventArgs(1, Row(form, "Missing page").Index));
             Assert.True((bool)Cell(Row(form, "Missing page"), "StayFlag").Value);
             Ui.Click(form, "btnRemove");
@@ -137,7 +126,7 @@ namespace FavoriteLinkChecker.Tests
             Ui.Click(form, "btnDuplication");
             Assert.Equal("OK page again|FF+date", Saved()[6]);
             Assert.Equal("OK page|00", Saved()[0]);
-            Assert.Equal(6, Grid(form).Rows.Count);
+            Assert.Equal(6, Ui.Grid(form).Rows.Count);
             Assert.Equal("重複数は0件です", Ui.Get<Label>(form, "lblErrorNumber").Text);
         }
 
@@ -145,8 +134,8 @@ namespace FavoriteLinkChecker.Tests
         public void SortingKeepsTheColours()
         {
             using frmEdge form = Open();
-            Check(form);
-            DataGridView grid = Grid(form);
+            Ui.Check(form, 1000);
+            DataGridView grid = Ui.Grid(form);
             grid.Sort(grid.Columns["Column1"], System.ComponentModel.ListSortDirection.Descending);
             Assert.Equal(Color.Aqua, Cell(Row(form, "Slow page"), "Title").Style.BackColor);
             Assert.Equal(Color.LightYellow, Cell(Row(form, "Refused"), "Title").Style.BackColor);

@@ -44,16 +44,7 @@ namespace FavoriteLinkChecker.Tests
             Ui.Click(form, "btnFile");
         }
 
-        static DataGridView Grid(Form form) => Ui.Get<DataGridView>(form, "dataGridView1");
-
-        static DataGridViewRow Row(Form form, string url) => Grid(form).Rows.Cast<DataGridViewRow>().First(r => (string)r.Cells["URL"].Value == url);
-
-        static void Check(frmFile form)
-        {
-            form.TimeoutPeriod = 1;
-            Ui.Click(form, "btnStart");
-            Ui.Until(() => Ui.Get<Label>(form, "lblErrorNumber").Text.StartsWith("チェック完了"));
-        }
+        static DataGridViewRow Row(Form form, string url) => Ui.Grid(form).Rows.Cast<DataGridViewRow>().First(r => (string)r.Cells["URL"].Value == url);
 
         string[] SavedUrls() => File.ReadAllLines(file).Skip(1).ToArray();
 
@@ -62,7 +53,7 @@ namespace FavoriteLinkChecker.Tests
         {
             using frmFile form = Open();
             Assert.Equal(new[] { "ok", "docs/notfound/", "error", "redirect", "slow", null, "ok" },
-                Grid(form).Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells["URL"].Value).Select(u => u.StartsWith(server.Url) ? u.Substring(server.Url.Length) : null));
+                Ui.Grid(form).Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells["URL"].Value).Select(u => u.StartsWith(server.Url) ? u.Substring(server.Url.Length) : null));
             Assert.Equal("2", Row(form, server.Url + "ok").Cells["Duplication"].Value);
             Assert.Equal("重複数は1件です", Ui.Get<Label>(form, "lblErrorNumber").Text);
             Assert.True(Ui.Get<Button>(form, "btnStart").Enabled);
@@ -74,7 +65,7 @@ namespace FavoriteLinkChecker.Tests
             using frmFile form = Open();
             Choose(form, file, "UTF-8", "btnCancel");
             Assert.False(Ui.Get<Button>(form, "btnStart").Enabled);
-            Assert.Equal(7, Grid(form).Rows.Count);
+            Assert.Equal(7, Ui.Grid(form).Rows.Count);
             Choose(form, file, "UTF-8");
             Choose(form, "", "UTF-8");
             Assert.False(Ui.Get<Button>(form, "btnStart").Enabled);
@@ -84,8 +75,8 @@ namespace FavoriteLinkChecker.Tests
         public void CheckMarksEachResult()
         {
             using frmFile form = Open();
-            Check(form);
-            Assert.Equal(new object[] { "○", "×", "E", "R", "T", "△", "○" }, Grid(form).Rows.Cast<DataGridViewRow>().Select(r => r.Cells["Result"].Value));
+            Ui.Check(form, 1);
+            Assert.Equal(new object[] { "○", "×", "E", "R", "T", "△", "○" }, Ui.Grid(form).Rows.Cast<DataGridViewRow>().Select(r => r.Cells["Result"].Value));
             Assert.Equal(server.Url + "ok", Row(form, server.Url + "redirect").Cells["RedirectURL"].Value);
             Assert.Equal(Color.Aqua, Row(form, server.Url + "slow").Cells["URL"].Style.BackColor);
             Assert.Equal(server.Refused.Replace("http://", "https://"), Row(form, server.Refused).Cells["UpURL"].Value);
@@ -97,7 +88,7 @@ namespace FavoriteLinkChecker.Tests
         {
             using frmFile form = Open();
             form.CheckUpDirectory = true;
-            Check(form);
+            Ui.Check(form, 1);
             Assert.Equal(new object[] { server.Url + "docs", "○", "Test page" }, new[] { "UpURL", "UpResult", "UpTitle" }.Select(c => Row(form, server.Url + "docs/notfound/").Cells[c].Value));
         }
 
@@ -105,9 +96,7 @@ namespace FavoriteLinkChecker.Tests
         public void CancelGivesTheControlsBackWhileAPageIsSlow()
         {
             using Form form = Open();
-            Ui.Click(form, "btnStart");
-            Ui.Click(form, "btnCancel");
-            Ui.Until(() => Ui.Get<Button>(form, "btnClose").Enabled, 2);
+            Ui.StartAndCancel(form);
             Assert.Equal("", Row(form, server.Url + "slow").Cells["Result"].Value.ToString());
         }
 
@@ -118,7 +107,7 @@ namespace FavoriteLinkChecker.Tests
             form.DeleteTimeout = true;
             form.DeleteHatena = true;
             form.ReplaceRedirect = true;
-            Check(form);
+            Ui.Check(form, 1);
             Row(form, server.Refused).Cells["StayFlag"].Value = true;
             Row(form, server.Url + "error").Cells["DeleteFlag"].Value = true;
             Ui.Click(form, "btnRemove");
@@ -130,8 +119,8 @@ namespace FavoriteLinkChecker.Tests
         public void RemoveAfterSortingRemovesTheBrokenLink()
         {
             using frmFile form = Open();
-            Check(form);
-            DataGridView grid = Grid(form);
+            Ui.Check(form, 1);
+            DataGridView grid = Ui.Grid(form);
             grid.Sort(grid.Columns["Result"], System.ComponentModel.ListSortDirection.Descending);
             Ui.Click(form, "btnRemove");
             Assert.DoesNotContain(server.Url + "docs/notfound/", SavedUrls());
@@ -145,7 +134,7 @@ namespace FavoriteLinkChecker.Tests
             Ui.Click(form, "btnDuplication");
             Assert.Equal("<a href=\"\">OK</a>", SavedUrls()[0]);
             Assert.Equal($"<a href=\"{server.Url}ok\">again</a>", SavedUrls()[6]);
-            Assert.Equal(6, Grid(form).Rows.Count);
+            Assert.Equal(6, Ui.Grid(form).Rows.Count);
             Assert.Equal("重複数は0件です", Ui.Get<Label>(form, "lblErrorNumber").Text);
         }
 
@@ -153,8 +142,8 @@ namespace FavoriteLinkChecker.Tests
         public void FlagCellsToggleAndSortingKeepsTheColours()
         {
             using frmFile form = Open();
-            Check(form);
-            DataGridView grid = Grid(form);
+            Ui.Check(form, 1);
+            DataGridView grid = Ui.Grid(form);
             foreach (string column in new[] { "StayFlag", "DeleteFlag", "NotReplaceFlag" })
             {
                 Ui.Handle(form, "dataGridView1_CellContentClick", new DataGridViewCellEventArgs(grid.Columns[column].Index, 1));

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data.SQLite;
 using System.Drawing;
 using System.IO;
@@ -33,27 +34,32 @@ namespace FavoriteLinkChecker.Tests
             string[] titles = { "OK page", "Missing page", "Server error", "Moved page", "Slow page", "Refused", "Hidden", "Recent" };
             for (int i = 0; i < urls.Length; i++)
             {
-                Run(file, $"INSERT INTO moz_places VALUES ({i + 1}, '{urls[i]}', {(i == 6 ? 1 : 0)}, {(i == 0 ? 2 : 1)});"
-                    + $"INSERT INTO moz_bookmarks VALUES ({i + 10}, 1, {i + 1}, '{titles[i]}');");
+                Run(file, "INSERT INTO moz_places VALUES (@p0, @p1, @p2, @p3); INSERT INTO moz_bookmarks VALUES (@p4, 1, @p0, @p5);",
+                    i + 1, urls[i], i == 6 ? 1 : 0, i == 0 ? 2 : 1, i + 10, titles[i]);
             }
             Run(file, "INSERT INTO moz_bookmarks VALUES (20, 1, 1, 'OK page again'); INSERT INTO moz_bookmarks VALUES (21, 2, NULL, 'Folder');");
         }
 
-        static string Run(string file, string sql)
+        /// <summary>
+        /// Runs SQL with the values as parameters @p0, @p1, … and returns the rows read, "|" between values
+        /// and "," between rows.
+        /// </summary>
+        static string Run(string file, string sql, params object[] values)
         {
             using SQLiteConnection conn = new("Data Source=" + file);
             conn.Open();
             using SQLiteCommand command = new(sql, conn);
-            return string.Join(",", Enumerable.Range(0, 1).SelectMany(_ =>
+            for (int i = 0; i < values.Length; i++)
             {
-                using SQLiteDataReader reader = command.ExecuteReader();
-                var values = new System.Collections.Generic.List<string>();
-                while (reader.Read())
-                {
-                    values.Add(string.Join("|", Enumerable.Range(0, reader.FieldCount).Select(reader.GetValue)));
-                }
-                return values;
-            }));
+                command.Parameters.AddWithValue("@p" + i, values[i]);
+            }
+            using SQLiteDataReader reader = command.ExecuteReader();
+            List<string> rows = new();
+            while (reader.Read())
+            {
+                rows.Add(string.Join("|", Enumerable.Range(0, reader.FieldCount).Select(reader.GetValue)));
+            }
+            return string.Join(",", rows);
         }
 
         string Query(string sql) => Run(database, sql);
@@ -68,23 +74,14 @@ namespace FavoriteLinkChecker.Tests
             return form;
         }
 
-        static DataGridView Grid(Form form) => Ui.Get<DataGridView>(form, "dataGridView1");
-
-        static DataGridViewRow Row(Form form, string title) => Grid(form).Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells["MyTitle"].Value == title);
-
-        static void Check(Form form)
-        {
-            ((frmFireFox)form).TimeoutPeriod = 1;
-            Ui.Click(form, "btnStart");
-            Ui.Until(() => Ui.Get<Label>(form, "lblErrorNumber").Text.StartsWith("チェック完了"));
-        }
+        static DataGridViewRow Row(Form form, string title) => Ui.Grid(form).Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells["MyTitle"].Value == title);
 
         [Fact]
         public void LoadListsBookmarkedHttpPlacesWithDuplicates()
         {
             using Form form = Open();
             Assert.Equal(new[] { "Missing page", "Moved page", "OK page", "OK page again", "Refused", "Server error", "Slow page" },
-                Grid(form).Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells["MyTitle"].Value).OrderBy(t => t));
+                Ui.Grid(form).Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells["MyTitle"].Value).OrderBy(t => t));
             Assert.Equal("2", Row(form, "OK page again").Cells["Duplication"].Value);
             Assert.Equal("重複数は1件です", Ui.Get<Label>(form, "lblErrorNumber").Text);
         }
@@ -103,7 +100,7 @@ namespace FavoriteLinkChecker.Tests
         public void CheckMarksEachResult()
         {
             using Form form = Open();
-            Check(form);
+            Ui.Check(form, 1);
             Assert.Equal(new[] { "○", "×", "E", "R", "T", "△" },
                 new[] { "OK page", "Missing page", "Server error", "Moved page", "Slow page", "Refused" }.Select(t => Row(form, t).Cells["Result"].Value));
             Assert.Equal(server.Url + "ok", Row(form, "Moved page").Cells["RedirectURL"].Value);
@@ -116,7 +113,7 @@ namespace FavoriteLinkChecker.Tests
         {
             using Form form = Open();
             ((frmFireFox)form).CheckUpDirectory = true;
-            Check(form);
+            Ui.Check(form, 1);
             Assert.Equal(new object[] { server.Url + "docs", "○", "Test page" }, new[] { "UpURL", "UpResult", "UpTitle" }.Select(c => Row(form, "Missing page").Cells[c].Value));
         }
 
@@ -124,9 +121,7 @@ namespace FavoriteLinkChecker.Tests
         public void CancelGivesTheControlsBackWhileAPageIsSlow()
         {
             using Form form = Open();
-            Ui.Click(form, "btnStart");
-            Ui.Click(form, "btnCancel");
-            Ui.Until(() => Ui.Get<Button>(form, "btnClose").Enabled, 2);
+            Ui.StartAndCancel(form);
             Assert.Equal("", Row(form, "Slow page").Cells["Result"].Value.ToString());
         }
 
@@ -136,7 +131,7 @@ namespace FavoriteLinkChecker.Tests
             using Form form = Open();
             ((frmFireFox)form).DeleteHatena = true;
             ((frmFireFox)form).ReplaceRedirect = true;
-            Check(form);
+            Ui.Check(form, 1);
             Row(form, "Refused").Cells["StayFlag"].Value = true;
             Row(form, "Slow page").Cells["DeleteFlag"].Value = true;
             Ui.Click(form, "btnRemove");
@@ -152,7 +147,7 @@ namespace FavoriteLinkChecker.Tests
             Ui.Click(form, "btnDuplication");
             Assert.Equal("1", Query("SELECT count(*) FROM moz_bookmarks WHERE fk = 1"));
             Assert.Equal("1", Query("SELECT foreign_count FROM moz_places WHERE id = 1"));
-            Assert.Equal(6, Grid(form).Rows.Count);
+            Assert.Equal(6, Ui.Grid(form).Rows.Count);
             Assert.Equal("重複数は0件です", Ui.Get<Label>(form, "lblErrorNumber").Text);
         }
 
@@ -160,8 +155,8 @@ namespace FavoriteLinkChecker.Tests
         public void FlagCellsToggleAndSortingKeepsTheColours()
         {
             using Form form = Open();
-            Check(form);
-            DataGridView grid = Grid(form);
+            Ui.Check(form, 1);
+            DataGridView grid = Ui.Grid(form);
             int column = grid.Columns["StayFlag"].Index;
             Ui.Handle(form, "dataGridView1_CellContentClick", new DataGridViewCellEventArgs(column, 0));
             Assert.True((bool)grid.Rows[0].Cells[column].Value);

@@ -26,6 +26,24 @@ namespace FavoriteLinkChecker.Tests
 
         public static void Click(Form form, string button) => Get<Button>(form, button).PerformClick();
 
+        public static DataGridView Grid(Form screen) => Get<DataGridView>(screen, "dataGridView1");
+
+        /// <summary>Sets the screen's timeout, clicks チェック開始 and waits for the summary.</summary>
+        public static void Check(Form screen, int timeout)
+        {
+            screen.GetType().GetProperty("TimeoutPeriod").SetValue(screen, timeout);
+            Click(screen, "btnStart");
+            Until(() => Get<Label>(screen, "lblErrorNumber").Text.StartsWith("チェック完了"));
+        }
+
+        /// <summary>Starts a check, cancels it at once and waits until the screen gives its controls back.</summary>
+        public static void StartAndCancel(Form screen)
+        {
+            Click(screen, "btnStart");
+            Click(screen, "btnCancel");
+            Until(() => Get<Button>(screen, "btnClose").Enabled, 2);
+        }
+
         /// <summary>Calls one of the form's own event handlers.</summary>
         public static void Handle(Form form, string handler, EventArgs e) =>
             form.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { form, e });
