@@ -26,7 +26,7 @@ namespace FavoriteLinkChecker.Tests
         /// A places.sqlite with the tables and columns the screen's SQL names: six places, the 200 page
         /// bookmarked twice, a folder, a hidden place and a non-http place.
         /// </summary>
-        public static void Places(string file, TestServer server)
+        internal static void Places(string file, TestServer server)
         {
             Run(file, "CREATE TABLE moz_places (id INTEGER PRIMARY KEY, url TEXT, hidden INTEGER, foreign_count INTEGER);"
                 + "CREATE TABLE moz_bookmarks (id INTEGER PRIMARY KEY, type INTEGER, fk INTEGER, title TEXT);");
