@@ -51,7 +51,7 @@ namespace FavoriteLinkChecker
         private string BOOKMARKS_ENCODING = "SHIFT_JIS";
 
         //■ファイルのパス
-        private IEnumerable<String> _files = null;
+        private IEnumerable<String> _files = Enumerable.Empty<String>();
 
         //■正規表現
         private string REGEX_GET_TITLE = "[<]title[>](?<t>[^<]*)[<]/title[>]";

@@ -136,5 +136,14 @@ namespace FavoriteLinkChecker.Tests
             Ui.Click(form4, "btnEdge");
             Assert.Equal(1, rows);
         }
+    
+        [Fact]
+        public void IeScreenWithItsEmptyListStartsAndCancels()
+        {
+            using Form1 form = new();
+            form.Show();
+            Ui.StartAndCancel(form);
+            Assert.Equal("チェック完了！ 0件中0件がリンク切れ", Ui.Get<Label>(form, "lblErrorNumber").Text);
+        }
     }
 }
