@@ -2,6 +2,7 @@ namespace FavoriteLinkChecker
 {
     using System;
     using System.Drawing;
+    using System.Linq;
     using System.Reflection;
     using System.Windows.Forms;
 
@@ -41,7 +42,7 @@ namespace FavoriteLinkChecker
             lblTimeout.Text = Owner is frmEdge ? "タイムアウト（ミリ秒）" : "タイムアウト（秒）";
             nudTimeout.Value = (int)Owner.GetType().GetProperty(nameof(frmFile.TimeoutPeriod)).GetValue(Owner);
 
-            foreach (CheckBox ckb in new[] { ckbCheckUpDirectory, ckbHatena, ckbError, ckbTimeout, ckbReplaceRedirect })
+            foreach (CheckBox ckb in pnlOptions.Controls.OfType<CheckBox>())
             {
                 PropertyInfo property = Owner.GetType().GetProperty((string)ckb.Tag);
                 ckb.Visible = property != null;
@@ -56,7 +57,7 @@ namespace FavoriteLinkChecker
         {
             Owner.GetType().GetProperty(nameof(frmFile.TimeoutPeriod)).SetValue(Owner, (int)nudTimeout.Value);
 
-            foreach (CheckBox ckb in new[] { ckbCheckUpDirectory, ckbHatena, ckbError, ckbTimeout, ckbReplaceRedirect })
+            foreach (CheckBox ckb in pnlOptions.Controls.OfType<CheckBox>())
             {
                 Owner.GetType().GetProperty((string)ckb.Tag)?.SetValue(Owner, ckb.Checked);
             }
