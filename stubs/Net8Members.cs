@@ -21,11 +21,13 @@ namespace FavoriteLinkChecker
         extension(Process)
         {
             /// <summary>
-            /// Starts fileName with the arguments passed one by one, without the shell.
+            /// Starts fileName with the arguments passed one by one. UseShellExecute stays at net48's
+            /// default, as in the Edge and Firefox screens' own ProcessStartInfo: only that route maps a
+            /// Windows path such as the Chrome screen's browser under Mono with MONO_IOMAP=all.
             /// </summary>
             public static Process Start(string fileName, IEnumerable<string> arguments)
             {
-                ProcessStartInfo info = new(fileName) { UseShellExecute = false };
+                ProcessStartInfo info = new(fileName);
                 foreach (string argument in arguments)
                 {
                     info.ArgumentList.Add(argument);
