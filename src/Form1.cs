@@ -432,8 +432,8 @@ namespace FavoriteLinkChecker
 
             //URLの格納
             string url = string.Empty;
-            // DoCheck runs on pool threads. The row is read under the reader lock because other
-            // tasks write rows under the writer lock. AcquireReaderLock throws
+            // DoCheck runs on pool threads. The row is read under the reader lock because finished
+            // rows are written under the writer lock. AcquireReaderLock throws
             // ApplicationException if the lock is not obtained within CONST_TIMEOUT_ASYNC, which
             // is 500 ms.
             rwl.AcquireReaderLock(CONST_TIMEOUT_ASYNC);
@@ -866,29 +866,29 @@ namespace FavoriteLinkChecker
                 res = null;
             }
             //並列処理用Lock
-            rwl.AcquireWriterLock(CONST_TIMEOUT_ASYNC);
-            try
+            // DoCheck runs on pool threads, so the row is written and the progress refreshed on the
+            // UI thread, which owns the grid bound to _dt. The writer lock is taken there, so no
+            // task waits on it while the grid repaints.
+            this.Invoke(new delProgress(() =>
             {
-                dr[CONST_RESULT_COLUMN_INDEX] = result;
-                // RedirectURL stays DBNull when there is nothing to show, and its grid value then
-                // reads as an empty string.
-                if (returnURL != string.Empty)
-                    dr[CONST_REDIRECT_URL_COLUMN_INDEX] = returnURL;
-                dr[CONST_UPPER_TITLE_COLUMN_INDEX] = strTitle;
-                dr[CONST_UPPER_URL_COLUMN_INDEX] = upURL;
-                dr[CONST_UPPER_RESULT_COLUMN_INDEX] = upResult;
-
-                // InvokeRequired is true on pool threads, so every task started by DoWork reports
-                // its progress through this call.
-                if (InvokeRequired)
+                rwl.AcquireWriterLock(CONST_TIMEOUT_ASYNC);
+                try
                 {
-                    this.Invoke(new delProgress(MyDelegate));
+                    dr[CONST_RESULT_COLUMN_INDEX] = result;
+                    // RedirectURL stays DBNull when there is nothing to show, and its grid value then
+                    // reads as an empty string.
+                    if (returnURL != string.Empty)
+                        dr[CONST_REDIRECT_URL_COLUMN_INDEX] = returnURL;
+                    dr[CONST_UPPER_TITLE_COLUMN_INDEX] = strTitle;
+                    dr[CONST_UPPER_URL_COLUMN_INDEX] = upURL;
+                    dr[CONST_UPPER_RESULT_COLUMN_INDEX] = upResult;
+                    MyDelegate();
                 }
-            }
-            finally
-            {
-                rwl.ReleaseWriterLock();
-            }
+                finally
+                {
+                    rwl.ReleaseWriterLock();
+                }
+            }));
             return dr;
         }
 

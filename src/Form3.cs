@@ -864,37 +864,37 @@ namespace FavoriteLinkChecker
                 }
             }
 
-            // Row writes are serialised by the writer lock because DataTable does not support
-            // concurrent writes. The lock waits at most CONST_TIMEOUT_ASYNC (500 ms).
-            rwl.AcquireWriterLock(CONST_TIMEOUT_ASYNC);
+            // DoCheck runs on pool threads, so the row is written and the progress refreshed on the
+            // UI thread, which owns the grid bound to _dt. The writer lock is taken there, so no
+            // task waits on it while the grid repaints, and it keeps these writes apart from the
+            // read at the start of DoCheck.
             try
             {
-                obj[CONST_RESULT_COLUMN_INDEX] = result;
-                if (redirectURL != string.Empty)
+                this.Invoke(new delProgress(() =>
                 {
-                    obj[CONST_REDIRECT_URL_COLUMN_INDEX] = redirectURL;      // redirectURLなど 
-                }
-                obj[CONST_UPPER_TITLE_COLUMN_INDEX] = strTitle;
-                obj[CONST_UPPER_URL_COLUMN_INDEX] = url2;
-                obj[CONST_UPPER_RESULT_COLUMN_INDEX] = upResult;
-
-                // DoCheck runs on pool threads, so the progress update is marshalled to the UI
-                // thread; it runs while the writer lock is held, so no other row is written during
-                // the refresh.
-                if (this.InvokeRequired == true)
-                {
-                    this.Invoke(new delProgress(this.MyDelegate));
-                }
-
+                    rwl.AcquireWriterLock(CONST_TIMEOUT_ASYNC);
+                    try
+                    {
+                        obj[CONST_RESULT_COLUMN_INDEX] = result;
+                        if (redirectURL != string.Empty)
+                        {
+                            obj[CONST_REDIRECT_URL_COLUMN_INDEX] = redirectURL;      // redirectURLなど 
+                        }
+                        obj[CONST_UPPER_TITLE_COLUMN_INDEX] = strTitle;
+                        obj[CONST_UPPER_URL_COLUMN_INDEX] = url2;
+                        obj[CONST_UPPER_RESULT_COLUMN_INDEX] = upResult;
+                        this.MyDelegate();
+                    }
+                    finally
+                    {
+                        rwl.ReleaseWriterLock();
+                    }
+                }));
             }
             catch
             {
                 // デリゲードの呼び出し中にフォームが閉じられた場合、アプリケーションが落ちないように対処。
                 return obj;
-            }
-            finally
-            {
-                rwl.ReleaseWriterLock();
             }
             return obj;
         }

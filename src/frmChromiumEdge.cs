@@ -822,30 +822,36 @@ namespace FavoriteLinkChecker
 				}
 			}
 			
-			rwl.AcquireWriterLock(CONST_TIMEOUT_ASYNC);
+			// DoCheck runs on pool threads, so the row is written and the progress refreshed on the
+			// UI thread, which owns the grid bound to _dt. The writer lock is taken there, so no
+			// task waits on it while the grid repaints.
 			try
 			{
-				dr[CONST_RESULT_COLUMN_INDEX] = result;
-				
-				if(redirectURL != string.Empty)
+				Invoke(new delProgress(() =>
 				{
-					dr[CONST_REDIRECT_URL_COLUMN_INDEX] = redirectURL;
-				}
-				dr[CONST_UPPER_TITLE_COLUMN_INDEX] = strTitle;
-				
-				dr[CONST_UPPER_URL_COLUMN_INDEX] = url2;
-				dr[CONST_UPPER_RESULT_COLUMN_INDEX] = result2;
-
-				if(InvokeRequired)
-				{
-					Invoke(new delProgress(MyDelegate),null);
-				}
+					rwl.AcquireWriterLock(CONST_TIMEOUT_ASYNC);
+					try
+					{
+						dr[CONST_RESULT_COLUMN_INDEX] = result;
+						
+						if(redirectURL != string.Empty)
+						{
+							dr[CONST_REDIRECT_URL_COLUMN_INDEX] = redirectURL;
+						}
+						dr[CONST_UPPER_TITLE_COLUMN_INDEX] = strTitle;
+						
+						dr[CONST_UPPER_URL_COLUMN_INDEX] = url2;
+						dr[CONST_UPPER_RESULT_COLUMN_INDEX] = result2;
+						MyDelegate();
+					}
+					finally
+					{
+						rwl.ReleaseWriterLock();
+					}
+				}));
 			}catch
 			{
 				return dr;	
-			}finally
-			{
-				rwl.ReleaseWriterLock();
 			}
 
 			return dr;

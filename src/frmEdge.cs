@@ -1014,40 +1014,38 @@ namespace FavoriteLinkChecker
                 res = null;
             }
 
-            // Results are written under the writer lock, so at most one task updates a row while
-            // no task holds the reader lock.
-            rwl.AcquireWriterLock(CONST_TIMEOUT_ASYNC);
-            try
+            // DoCheck runs on pool threads, so the results are written and the progress refreshed on
+            // the UI thread, which owns the grid bound to _dt. The writer lock is taken there, so no
+            // task waits on it while the grid repaints, and it keeps these writes apart from the
+            // read at the start of DoCheck.
+            Invoke(new delProgress(() =>
             {
-                // Indexes refer to _dt columns in the order added in frmEdge_Load: 2 Result, 5
-                // RedirectURL, 6 UpResult, 7 UpTitle, 8 UpURL.
-                dr[CONST_RESULT_COLUMN_INDEX] = strResult;
-
-                // An empty redirect value leaves whatever the column already held for this row.
-                if (strRedirectURL != string.Empty) { dr[CONST_REDIRECT_URL_COLUMN_INDEX] = strRedirectURL; }
-
-                //上の階層のタイトル
-                dr[CONST_UPPER_TITLE_COLUMN_INDEX] = strTitle;
-
-                //上の階層またはhttpsへ変えたURL
-                dr[CONST_UPPER_URL_COLUMN_INDEX] = strUpperURL;
-
-                //↑もリンク切れかもしれないからその結果
-                dr[CONST_UPPER_RESULT_COLUMN_INDEX] = strUpperResult;
-
-                // DoCheck runs on pool threads, so the progress refresh is marshalled to the UI
-                // thread.
-                if (InvokeRequired)
+                rwl.AcquireWriterLock(CONST_TIMEOUT_ASYNC);
+                try
                 {
-                    // Invoke blocks this task until btnInform_Click returns, and the writer lock
-                    // is still held, so other tasks wait for the progress update to finish.
-                    Invoke(new delProgress(MyDelegate), null);
+                    // Indexes refer to _dt columns in the order added in frmEdge_Load: 2 Result, 5
+                    // RedirectURL, 6 UpResult, 7 UpTitle, 8 UpURL.
+                    dr[CONST_RESULT_COLUMN_INDEX] = strResult;
+
+                    // An empty redirect value leaves whatever the column already held for this row.
+                    if (strRedirectURL != string.Empty) { dr[CONST_REDIRECT_URL_COLUMN_INDEX] = strRedirectURL; }
+
+                    //上の階層のタイトル
+                    dr[CONST_UPPER_TITLE_COLUMN_INDEX] = strTitle;
+
+                    //上の階層またはhttpsへ変えたURL
+                    dr[CONST_UPPER_URL_COLUMN_INDEX] = strUpperURL;
+
+                    //↑もリンク切れかもしれないからその結果
+                    dr[CONST_UPPER_RESULT_COLUMN_INDEX] = strUpperResult;
+
+                    MyDelegate();
                 }
-            }
-            finally
-            {
-                rwl.ReleaseWriterLock();
-            }
+                finally
+                {
+                    rwl.ReleaseWriterLock();
+                }
+            }));
             
             
             return dr;

@@ -807,41 +807,41 @@ namespace FavoriteLinkChecker
             
 
             //データロック
-            rwl.AcquireWriterLock(CONST_TIMEOUT_ASYNC);
-
+            // DoCheck runs on pool threads, so the results are written and the progress refreshed on
+            // the UI thread, which owns the grid bound to _dt. The writer lock is taken there, so no
+            // task waits on it while the grid repaints, and no task reads a row while it is filled.
             try
             {
-                // Results are written under the writer lock so that no task reads a row while
-                // another is filling it.
-                dr[CONST_RESULT_COLUMN_INDEX] = result;
-                dr[CONST_TITLE_COLUMN_INDEX] = strOriginTitle;
-                // An empty redirectURL leaves any earlier value in place, so a re-check that finds
-                // no redirect keeps the previous target.
-                if (redirectURL != string.Empty)
+                // 委譲の登録
+                this.Invoke(new delProgress(() =>
                 {
-                    dr[CONST_REDIRECT_URL_COLUMN_INDEX] = redirectURL;
-                }
+                    rwl.AcquireWriterLock(CONST_TIMEOUT_ASYNC);
+                    try
+                    {
+                        dr[CONST_RESULT_COLUMN_INDEX] = result;
+                        dr[CONST_TITLE_COLUMN_INDEX] = strOriginTitle;
+                        // An empty redirectURL leaves any earlier value in place, so a re-check that finds
+                        // no redirect keeps the previous target.
+                        if (redirectURL != string.Empty)
+                        {
+                            dr[CONST_REDIRECT_URL_COLUMN_INDEX] = redirectURL;
+                        }
 
-                dr[CONST_UPPER_TITLE_COLUMN_INDEX] = strTitle;
-                dr[CONST_UPPER_URL_COLUMN_INDEX] = upURL;
-                dr[CONST_UPPER_RESULT_COLUMN_INDEX] = upResult;
+                        dr[CONST_UPPER_TITLE_COLUMN_INDEX] = strTitle;
+                        dr[CONST_UPPER_URL_COLUMN_INDEX] = upURL;
+                        dr[CONST_UPPER_RESULT_COLUMN_INDEX] = upResult;
 
-                // Invoke runs the progress update on the UI thread and waits for it, so the writer
-                // lock stays held until the recount finishes.
-                if (this.InvokeRequired)
-                {
-                    // 委譲の登録
-                    this.Invoke(new delProgress(MyDelegate), null);                   
-                }
-
+                        MyDelegate();
+                    }
+                    finally
+                    {
+                        rwl.ReleaseWriterLock();
+                    }
+                }));
             }
             catch
             {
 
-            }
-            finally
-            {
-                rwl.ReleaseWriterLock();
             }
 
             return dr;

@@ -1034,40 +1034,40 @@ namespace FavoriteLinkChecker
             }
 
             // 相互排他制御
-            rwl.AcquireWriterLock(CONST_TIMEOUT_ASYNC);
-            // DataTable does not support concurrent writes, so each task stores its results under
-            // the writer lock, one row at a time.
+            // DoCheck runs on pool threads, so each task's results are written and the progress
+            // refreshed on the UI thread, which owns the grid bound to _dt. The writer lock is taken
+            // there, so no task waits on it while the grid repaints.
             try
             {
-                dr[CONST_RESULT_COLUMN_NAME] = result;
-                // An empty redirectURL leaves whatever the cell already held.
-                if (redirectURL != string.Empty)
+                this.Invoke(new delProgress(() =>
                 {
-                    dr[CONST_REDIRECT_URL_COLUMN_NAME] = redirectURL;
-                }
-                // The three upper-level columns are overwritten on every check, with empty strings
-                // when no parent or retry address was built.
-                dr[CONST_UPPER_TITLE_COLUMN_NAME] = strTitle;
-                dr[CONST_UPPER_URL_COLUMN_NAME] = url_parent;
-                dr[CONST_UPPER_RESULT_COLUMN_NAME] = result_parent;
+                    rwl.AcquireWriterLock(CONST_TIMEOUT_ASYNC);
+                    try
+                    {
+                        dr[CONST_RESULT_COLUMN_NAME] = result;
+                        // An empty redirectURL leaves whatever the cell already held.
+                        if (redirectURL != string.Empty)
+                        {
+                            dr[CONST_REDIRECT_URL_COLUMN_NAME] = redirectURL;
+                        }
+                        // The three upper-level columns are overwritten on every check, with empty strings
+                        // when no parent or retry address was built.
+                        dr[CONST_UPPER_TITLE_COLUMN_NAME] = strTitle;
+                        dr[CONST_UPPER_URL_COLUMN_NAME] = url_parent;
+                        dr[CONST_UPPER_RESULT_COLUMN_NAME] = result_parent;
 
-                // 表示を更新する
-                if (this.InvokeRequired)
-                {
-                    // Invoke is synchronous, so btnInform_Click runs on the UI thread while this
-                    // worker still holds the writer lock; no other worker can change a row while
-                    // the progress count reads the table. The tasks run on pool threads, so
-                    // InvokeRequired is true here.
-                    this.Invoke(new delProgress(MyDelegate));
-                }
+                        // 表示を更新する
+                        MyDelegate();
+                    }
+                    finally
+                    {
+                        rwl.ReleaseWriterLock();
+                    }
+                }));
             }
             catch
             {
 
-            }
-            finally
-            {
-                rwl.ReleaseWriterLock();
             }
 
             return dr;

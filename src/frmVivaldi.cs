@@ -930,36 +930,40 @@ namespace FavoriteLinkChecker
                 }
             }
 
-            // DataTable does not support concurrent writes, so each task writes its row under the
-            // writer lock.
-            rwl.AcquireWriterLock(CONST_TIMEOUT_ASYNC);
+            // DoCheck runs on pool threads, so each task's row is written and the progress refreshed
+            // on the UI thread, which owns the grid bound to _dt. The writer lock is taken there, so
+            // no task waits on it while the grid repaints.
             try
             {
-                // 4 is Result, 7 RedirectURL, 8 UpResult, 9 UpTitle and 10 UpURL.
-                dr[4] = result;
-                // An empty redirectURL leaves whatever the column already holds.
-                if (redirectURL != string.Empty)
+                this.Invoke(new delProgress(() =>
                 {
-                    dr[7] = redirectURL;
-                }
-                dr[9] = strTitle;
-                dr[10] = urlUpper;
-                dr[8] = resultUpper;
+                    rwl.AcquireWriterLock(CONST_TIMEOUT_ASYNC);
+                    try
+                    {
+                        // 4 is Result, 7 RedirectURL, 8 UpResult, 9 UpTitle and 10 UpURL.
+                        dr[4] = result;
+                        // An empty redirectURL leaves whatever the column already holds.
+                        if (redirectURL != string.Empty)
+                        {
+                            dr[7] = redirectURL;
+                        }
+                        dr[9] = strTitle;
+                        dr[10] = urlUpper;
+                        dr[8] = resultUpper;
 
-                // MyDelegate runs on the UI thread while this task still holds the writer lock,
-                // and Invoke waits for it to return. Nothing reached from btnInform_Click or
-                // Completed may take rwl, and the UI side reads _dt without the lock.
-                if (base.InvokeRequired) { this.Invoke(new delProgress(MyDelegate), null); }
-
+                        // Nothing reached from btnInform_Click or Completed may take rwl.
+                        MyDelegate();
+                    }
+                    finally
+                    {
+                        rwl.ReleaseWriterLock();
+                    }
+                }));
             }
             catch
             {
-            }
-            finally
-            {
                 // Exceptions from the row writes or from Invoke, such as after the form is gone,
-                // end in the empty catch. The writer lock is still released here.
-                rwl.ReleaseWriterLock();
+                // end in this empty catch.
             }
 
             return dr;

@@ -41,9 +41,9 @@ namespace FavoriteLinkChecker.Tests
 
         string profileDir;
 
-        Form Open(Type screen)
+        Form Open(Type screen, string bookmarks = null)
         {
-            profileDir = home.Chromium(UserData(screen), ("Default", "Person 1", Bookmarks()));
+            profileDir = home.Chromium(UserData(screen), ("Default", "Person 1", bookmarks ?? Bookmarks()));
             Form form = (Form)Activator.CreateInstance(screen);
             screen.GetProperty("Profile").SetValue(form, new ProfileInfo { profileName = "Default", path = profileDir, blnBookmarksExist = true });
             form.Show();
@@ -110,6 +110,17 @@ namespace FavoriteLinkChecker.Tests
             Assert.Equal(Color.Pink, Row(form, "Missing page").Cells["URL"].Style.BackColor);
             Assert.Equal(Color.LightGreen, Row(form, "Moved page").Cells["URL"].Style.BackColor);
             Assert.True(Ui.Get<Button>(form, "btnRemove").Enabled);
+        }
+
+        [Theory]
+        [MemberData(nameof(Screens))]
+        public void ManyRowsFinishingTogetherAllGetTheirResult(Type screen)
+        {
+            using Form form = Open(screen, "{\n   \"roots\": {\n      \"bookmark_bar\": {\n         \"children\": [ "
+                + string.Join(", ", Enumerable.Range(0, 1000).Select(i => Item(i, "Page " + i, server.Url + "ok"))) + " ],\n         \"type\": \"folder\"\n      }\n   }\n}\n");
+            Ui.Check(form, 1);
+            Assert.Equal("チェック完了！ 1000件中0件がリンク切れ", Ui.Get<Label>(form, "lblErrorNumber").Text);
+            Assert.DoesNotContain("", Ui.Grid(form).Rows.Cast<DataGridViewRow>().Select(r => r.Cells["Result"].Value.ToString()));
         }
 
         [Theory]

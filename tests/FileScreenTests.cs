@@ -84,6 +84,18 @@ namespace FavoriteLinkChecker.Tests
         }
 
         [Fact]
+        public void ManyRowsFinishingTogetherAllGetTheirResult()
+        {
+            File.WriteAllText(file, string.Concat(Enumerable.Repeat(server.Url + "ok\n", 1000)));
+            using frmFile form = new();
+            form.Show();
+            Choose(form, file, "UTF-8");
+            Ui.Check(form, 1);
+            Assert.Equal("チェック完了！ 1000件中0件がリンク切れ", Ui.Get<Label>(form, "lblErrorNumber").Text);
+            Assert.DoesNotContain("", Ui.Grid(form).Rows.Cast<DataGridViewRow>().Select(r => r.Cells["Result"].Value.ToString()));
+        }
+
+        [Fact]
         public void ParentDirectoryOptionFillsTheParentColumns()
         {
             using frmFile form = Open();

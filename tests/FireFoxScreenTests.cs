@@ -64,11 +64,13 @@ namespace FavoriteLinkChecker.Tests
 
         string Query(string sql) => Run(database, sql);
 
-        Form Open()
+        /// <summary>Opens the screen on the places of Places, with the given number of further bookmarks of the 200 page.</summary>
+        Form Open(int copies = 0)
         {
             string dir = home.FireFox("default")[0];
             database = Path.Combine(dir, "places.sqlite");
             Places(database, server);
+            Run(database, "WITH RECURSIVE n(i) AS (SELECT 1 UNION ALL SELECT i + 1 FROM n WHERE i < @p0) INSERT INTO moz_bookmarks (type, fk, title) SELECT 1, 1, 'Copy' FROM n WHERE @p0 > 0", copies);
             frmFireFox form = new() { Profile = new ProfileInfo { path = dir, blnBookmarksExist = true } };
             form.Show();
             return form;
@@ -106,6 +108,15 @@ namespace FavoriteLinkChecker.Tests
             Assert.Equal(server.Url + "ok", Row(form, "Moved page").Cells["RedirectURL"].Value);
             Assert.Equal(server.Refused.Replace("http://", "https://"), Row(form, "Refused").Cells["UpURL"].Value);
             Assert.Equal(Color.LightSalmon, Row(form, "Server error").Cells["URL"].Style.BackColor);
+        }
+
+        [Fact]
+        public void ManyRowsFinishingTogetherAllGetTheirResult()
+        {
+            using Form form = Open(1000);
+            Ui.Check(form, 1);
+            Assert.Equal("チェック完了！ 1007件中1件がリンク切れ", Ui.Get<Label>(form, "lblErrorNumber").Text);
+            Assert.DoesNotContain("", Ui.Grid(form).Rows.Cast<DataGridViewRow>().Select(r => r.Cells["Result"].Value.ToString()));
         }
 
         [Fact]
