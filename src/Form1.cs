@@ -519,7 +519,7 @@ namespace FavoriteLinkChecker
                                     // This client gets a new default handler, not the shared one,
                                     // so the TLS setting made in Form1_Load does not apply to
                                     // parent-path requests.
-                                    var req2 = new HttpClient();
+                                    using var req2 = new HttpClient();
                                     req2.Timeout = new TimeSpan(0, 0, this.TimeoutPeriod);
                                     HttpResponseMessage res2 = null;
                                     try
@@ -688,7 +688,7 @@ namespace FavoriteLinkChecker
                             {
                                 // 上の階層からステータスを取得
                                 res = null;
-                                var req2 = new HttpClient();
+                                using var req2 = new HttpClient();
                                 req2.Timeout = new TimeSpan(0, 0, this.TimeoutPeriod);
                                 try
                                 {
@@ -799,9 +799,9 @@ namespace FavoriteLinkChecker
                 {
                     result = CONST_HATENA;
                     returnURL = e.Message;
-                    // For a plain http bookmark with no response, the https form is tried. Only
-                    // the exception handlers change result here. A completed https response leaves
-                    // △ and the message set above, and a timeout sets upResult, not result.
+                    // For a plain http bookmark with no response, the https form is tried. A
+                    // success there marks the bookmark R with the https form as its target; other
+                    // statuses are read in the exception handlers, and a timeout gives T.
                     if (url.StartsWith("http://"))
                     {
                         // string.Clone returns the same instance. Replace below builds the new
@@ -809,11 +809,16 @@ namespace FavoriteLinkChecker
                         upURL = (string)url.Clone();
 
                         upURL = upURL.Replace("http://", "https://");
-                        var req2 = new HttpClient();
+                        using var req2 = new HttpClient();
                         req2.Timeout = new TimeSpan(0, 0, this.TimeoutPeriod);
                         try
                         {
-                            await req2.GetAsync(upURL);
+                            using (var res2 = await req2.GetAsync(upURL))
+                            {
+                                res2.EnsureSuccessStatusCode();
+                            }
+                            result = CONST_REDIRECT;
+                            returnURL = upURL;
                         }
                         catch (System.Net.Http.HttpRequestException e2)
                         {
@@ -850,7 +855,7 @@ namespace FavoriteLinkChecker
                         }
                         catch (TaskCanceledException)
                         {
-                            upResult = CONST_TIMEOUT;
+                            result = CONST_TIMEOUT;
                         }
                     }
                 }

@@ -799,7 +799,14 @@ namespace FavoriteLinkChecker
 
                                 try
                                 {
-                                    await subClient.GetAsync(url2);
+                                    // An https answer of success means the bookmark moved there; any
+                                    // other status is read in the catch below as for the bookmark.
+                                    using (HttpResponseMessage subRes = await subClient.GetAsync(url2))
+                                    {
+                                        subRes.EnsureSuccessStatusCode();
+                                    }
+                                    result = CONST_REDIRECT;
+                                    redirectURL = url2;
                                 }
                                 catch (HttpRequestException subEx)
                                 {
@@ -838,7 +845,7 @@ namespace FavoriteLinkChecker
                                 }
                                 catch (TaskCanceledException)
                                 {
-                                    upResult = CONST_TIMEOUT;
+                                    result = CONST_TIMEOUT;
                                 }
                                 catch
                                 {

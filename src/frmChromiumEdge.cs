@@ -753,7 +753,13 @@ namespace FavoriteLinkChecker
 								client2.Timeout = TimeSpan.FromSeconds(TimeoutPeriod);
 								try
 								{
-									await client2.GetAsync(url2);
+									//httpsで成功したらそちらへのリダイレクト、それ以外のステータスは下のcatchで判断
+									using (HttpResponseMessage response2 = await client2.GetAsync(url2))
+									{
+										response2.EnsureSuccessStatusCode();
+									}
+									result = CONST_REDIRECT;
+									redirectURL = url2;
 								}
 								catch (HttpRequestException err2)
 								{
@@ -796,7 +802,7 @@ namespace FavoriteLinkChecker
 								}
 								catch (TaskCanceledException)
 								{
-									result2 = CONST_TIMEOUT;
+									result = CONST_TIMEOUT;
 								}
 								catch
 								{

@@ -619,7 +619,7 @@ namespace FavoriteLinkChecker
                             }
                             else
                             {
-                                var client2 = new HttpClient();
+                                using var client2 = new HttpClient();
                                 client2.Timeout = TimeSpan.FromMilliseconds(this.TimeoutPeriod);
                                 HttpResponseMessage res2 = null;
 
@@ -816,7 +816,7 @@ namespace FavoriteLinkChecker
                             else
                             {
                                 res = null;
-                                var client2 = new HttpClient();
+                                using var client2 = new HttpClient();
                                 client2.Timeout = TimeSpan.FromMilliseconds(this.TimeoutPeriod);
                                 try
                                 {
@@ -945,13 +945,18 @@ namespace FavoriteLinkChecker
                         // which URL the retry used.
                         strUpperURL = strGetURL;
                         strUpperURL = strUpperURL.Replace("http://", "https://");
-                        var client2 = new HttpClient();
+                        using var client2 = new HttpClient();
                         client2.Timeout = TimeSpan.FromMilliseconds(TimeoutPeriod);
                         try
                         {
-                            // The response of the https retry is not inspected. Only an exception
-                            // from it changes the result.
-                            await client2.GetAsync(strUpperURL);
+                            // A success over https means the favorite moved there; any other
+                            // status is read in the catch below.
+                            using (HttpResponseMessage res3 = await client2.GetAsync(strUpperURL))
+                            {
+                                res3.EnsureSuccessStatusCode();
+                            }
+                            strResult = CONST_REDIRECT;
+                            strRedirectURL = strUpperURL;
                         }
                         catch (HttpRequestException ex)
                         {
@@ -993,9 +998,8 @@ namespace FavoriteLinkChecker
                         }
                         catch (TaskCanceledException)
                         {
-                            // A timeout on the https retry is recorded in the upper result. The
-                            // main result stays △.
-                            strUpperResult = CONST_TIMEOUT;
+                            // A timeout on the https retry is the favorite's result.
+                            strResult = CONST_TIMEOUT;
                         }
 
 

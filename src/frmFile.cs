@@ -730,10 +730,13 @@ namespace FavoriteLinkChecker
 
                                     try
                                     {
-                                        // When this retry throws with a status below 400, the link
-                                        // is marked R and its https form becomes the redirect
-                                        // target.
+                                        // When this retry succeeds, the link is marked R and its
+                                        // https form becomes the redirect target; another status
+                                        // is read in the catch below.
                                         res = await client2.GetAsync(upURL);
+                                        res.EnsureSuccessStatusCode();
+                                        result = CONST_REDIRECT;
+                                        redirectURL = upURL;
                                     }
                                     catch (System.Net.Http.HttpRequestException ex2)
                                     {
@@ -772,9 +775,9 @@ namespace FavoriteLinkChecker
                                     }
                                     catch (System.Threading.Tasks.TaskCanceledException)
                                     {
-                                        // A timeout or other failure of the retry is written to
-                                        // the parent column, and result stays △.
-                                        upResult = CONST_TIMEOUT; //タイムアウト
+                                        // A timeout of the retry is the link's result; another
+                                        // failure is written to the parent column, and result stays △.
+                                        result = CONST_TIMEOUT; //タイムアウト
                                     }
                                     catch
                                     {

@@ -964,7 +964,13 @@ namespace FavoriteLinkChecker
                                 client2.Timeout = TimeSpan.FromSeconds(TimeoutPeriod);
                                 try
                                 {
-                                    await client2.GetAsync(url_parent);
+                                    // HTTPSで成功したらそちらへのリダイレクト。それ以外のステータスは下のcatchで判断する
+                                    using (var response2 = await client2.GetAsync(url_parent))
+                                    {
+                                        response2.EnsureSuccessStatusCode();
+                                    }
+                                    result = CONST_REDIRECT;
+                                    redirectURL = url_parent;
                                 }
                                 catch (HttpRequestException err2)
                                 {
@@ -1007,7 +1013,7 @@ namespace FavoriteLinkChecker
                                 catch (System.Threading.Tasks.TaskCanceledException)
                                 {
                                     // タイムアウト
-                                    result_parent = CONST_TIMEOUT;
+                                    result = CONST_TIMEOUT;
                                 }
                                 catch (Exception)
                                 {

@@ -856,7 +856,14 @@ namespace FavoriteLinkChecker
 
                                 try
                                 {
-                                    await httpClientUp.GetAsync(urlUpper);
+                                    // A success over https means the bookmark moved there; any other
+                                    // status is read in the catch below.
+                                    using (HttpResponseMessage responseUp = await httpClientUp.GetAsync(urlUpper))
+                                    {
+                                        responseUp.EnsureSuccessStatusCode();
+                                    }
+                                    result = CONST_REDIRECT;
+                                    redirectURL = urlUpper;
                                 }
                                 catch (HttpRequestException e1)
                                 {
@@ -896,9 +903,9 @@ namespace FavoriteLinkChecker
                                 }
                                 catch (TaskCanceledException)
                                 {
-                                    // A timeout or other failure of this extra request sets
-                                    // resultUpper, not result, so the row keeps △.
-                                    resultUpper = CONST_TIMEOUT;
+                                    // A timeout of this extra request is the row's result; another
+                                    // failure sets resultUpper, and the row keeps △.
+                                    result = CONST_TIMEOUT;
                                 }
                                 catch
                                 {

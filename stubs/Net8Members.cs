@@ -13,7 +13,8 @@ namespace FavoriteLinkChecker
         extension(HttpRequestException ex)
         {
             /// <summary>
-            /// The status of the response that the exception came from; null when no response arrived.
+            /// The status of the response that the exception came from; null when no response arrived. Unlike
+            /// .NET 8's, it is null too for the exception of EnsureSuccessStatusCode, which on net48 keeps no status.
             /// </summary>
             public HttpStatusCode? StatusCode => (ex.InnerException as WebException)?.Response is HttpWebResponse response ? response.StatusCode : null;
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
@@ -112,12 +113,27 @@ namespace FavoriteLinkChecker.Tests
             Assert.True(Ui.Get<Button>(form, "btnRemove").Enabled);
         }
 
+        /// <summary>A Bookmarks file of one bar with the given items.</summary>
+        static string Bar(IEnumerable<string> items) => "{\n   \"roots\": {\n      \"bookmark_bar\": {\n         \"children\": [ "
+            + string.Join(", ", items) + " ],\n         \"type\": \"folder\"\n      }\n   }\n}\n";
+
+        [Theory]
+        [MemberData(nameof(Screens))]
+        public void HttpLinkAnsweringOnlyOverHttpsIsMarkedMovedThereOrTimedOut(Type screen)
+        {
+            using Form form = Open(screen, Bar(new[] { Item(5, "Secure", server.HttpsOnly), Item(6, "Secure but slow", server.HttpsSlow) }));
+            Ui.TrustTestCertificate(form);
+            Ui.Check(form, 1);
+            Assert.Equal("R", Cell(form, "Secure", "Result"));
+            Assert.Equal(server.HttpsOnly.Replace("http://", "https://"), Cell(form, "Secure", "RedirectURL"));
+            Assert.Equal("T", Cell(form, "Secure but slow", "Result"));
+        }
+
         [Theory]
         [MemberData(nameof(Screens))]
         public void ManyRowsFinishingTogetherAllGetTheirResult(Type screen)
         {
-            using Form form = Open(screen, "{\n   \"roots\": {\n      \"bookmark_bar\": {\n         \"children\": [ "
-                + string.Join(", ", Enumerable.Range(0, 1000).Select(i => Item(i, "Page " + i, server.Url + "ok"))) + " ],\n         \"type\": \"folder\"\n      }\n   }\n}\n");
+            using Form form = Open(screen, Bar(Enumerable.Range(0, 1000).Select(i => Item(i, "Page " + i, server.Url + "ok"))));
             Ui.Check(form, 1);
             Assert.Equal("チェック完了！ 1000件中0件がリンク切れ", Ui.Get<Label>(form, "lblErrorNumber").Text);
             Assert.DoesNotContain("", Ui.Grid(form).Rows.Cast<DataGridViewRow>().Select(r => r.Cells["Result"].Value.ToString()));

@@ -84,6 +84,20 @@ namespace FavoriteLinkChecker.Tests
         }
 
         [Fact]
+        public void HttpLinkAnsweringOnlyOverHttpsIsMarkedMovedThereOrTimedOut()
+        {
+            File.WriteAllText(file, server.HttpsOnly + "\n" + server.HttpsSlow + "\n");
+            using frmFile form = new();
+            form.Show();
+            Choose(form, file, "UTF-8");
+            Ui.TrustTestCertificate(form);
+            Ui.Check(form, 1);
+            Assert.Equal("R", Row(form, server.HttpsOnly).Cells["Result"].Value);
+            Assert.Equal(server.HttpsOnly.Replace("http://", "https://"), Row(form, server.HttpsOnly).Cells["RedirectURL"].Value);
+            Assert.Equal("T", Row(form, server.HttpsSlow).Cells["Result"].Value);
+        }
+
+        [Fact]
         public void ManyRowsFinishingTogetherAllGetTheirResult()
         {
             File.WriteAllText(file, string.Concat(Enumerable.Repeat(server.Url + "ok\n", 1000)));

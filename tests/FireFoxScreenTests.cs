@@ -64,13 +64,20 @@ namespace FavoriteLinkChecker.Tests
 
         string Query(string sql) => Run(database, sql);
 
-        /// <summary>Opens the screen on the places of Places, with the given number of further bookmarks of the 200 page.</summary>
-        Form Open(int copies = 0)
+        /// <summary>
+        /// Opens the screen on the places of Places, with the given number of further bookmarks of the 200 page,
+        /// and a bookmark titled with its URL for each further URL.
+        /// </summary>
+        Form Open(int copies = 0, params string[] urls)
         {
             string dir = home.FireFox("default")[0];
             database = Path.Combine(dir, "places.sqlite");
             Places(database, server);
             Run(database, "WITH RECURSIVE n(i) AS (SELECT 1 UNION ALL SELECT i + 1 FROM n WHERE i < @p0) INSERT INTO moz_bookmarks (type, fk, title) SELECT 1, 1, 'Copy' FROM n WHERE @p0 > 0", copies);
+            for (int i = 0; i < urls.Length; i++)
+            {
+                Run(database, "INSERT INTO moz_places VALUES (@p0, @p1, 0, 1); INSERT INTO moz_bookmarks (type, fk, title) VALUES (1, @p0, @p1);", 100 + i, urls[i]);
+            }
             frmFireFox form = new() { Profile = new ProfileInfo { path = dir, blnBookmarksExist = true } };
             form.Show();
             return form;
@@ -108,6 +115,17 @@ namespace FavoriteLinkChecker.Tests
             Assert.Equal(server.Url + "ok", Row(form, "Moved page").Cells["RedirectURL"].Value);
             Assert.Equal(server.Refused.Replace("http://", "https://"), Row(form, "Refused").Cells["UpURL"].Value);
             Assert.Equal(Color.LightSalmon, Row(form, "Server error").Cells["URL"].Style.BackColor);
+        }
+
+        [Fact]
+        public void HttpLinkAnsweringOnlyOverHttpsIsMarkedMovedThereOrTimedOut()
+        {
+            using Form form = Open(0, server.HttpsOnly, server.HttpsSlow);
+            Ui.TrustTestCertificate(form);
+            Ui.Check(form, 1);
+            Assert.Equal("R", Row(form, server.HttpsOnly).Cells["Result"].Value);
+            Assert.Equal(server.HttpsOnly.Replace("http://", "https://"), Row(form, server.HttpsOnly).Cells["RedirectURL"].Value);
+            Assert.Equal("T", Row(form, server.HttpsSlow).Cells["Result"].Value);
         }
 
         [Fact]

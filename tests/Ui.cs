@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net.Http;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -43,6 +44,10 @@ namespace FavoriteLinkChecker.Tests
             Click(screen, "btnCancel");
             Until(() => Get<Button>(screen, "btnClose").Enabled, 2);
         }
+
+        /// <summary>Lets the screen's shared HTTP handler accept the test server's self-signed certificate.</summary>
+        public static void TrustTestCertificate(Form screen) =>
+            Get<HttpClientHandler>(screen, "handler").ServerCertificateCustomValidationCallback = HttpClientHandler.DangerousAcceptAnyServerCertificateValidator;
 
         /// <summary>Calls one of the form's own event handlers.</summary>
         public static void Handle(Form form, string handler, EventArgs e) =>
