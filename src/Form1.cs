@@ -551,7 +551,7 @@ namespace FavoriteLinkChecker
                                                 {
                                                     // The title is read only when the parent answers
                                                     // without a redirect; otherwise UpTitle stays empty.
-                                                    if (res2.RequestMessage.RequestUri.AbsoluteUri == upURL)
+                                                    if (res2.RequestMessage.RequestUri.AbsoluteUri == new Uri(upURL).AbsoluteUri)
                                                     {
                                                         upResult = CONST_OK;
                                                         html = await res2.Content.ReadAsStringAsync();
@@ -713,7 +713,7 @@ namespace FavoriteLinkChecker
                                             }
                                             else
                                             {
-                                                if (res.RequestMessage.RequestUri.AbsoluteUri == upURL)
+                                                if (res.RequestMessage.RequestUri.AbsoluteUri == new Uri(upURL).AbsoluteUri)
                                                 {
                                                     upResult = CONST_OK;
                                                     html = await res.Content.ReadAsStringAsync();

@@ -526,7 +526,7 @@ namespace FavoriteLinkChecker
                                                     redirectURL = subRes.RequestMessage.RequestUri.AbsoluteUri;
                                                     upResult = CONST_REDIRECT;
                                                 }
-                                                else if (subRes.RequestMessage.RequestUri.AbsoluteUri == url2)
+                                                else if (subRes.RequestMessage.RequestUri.AbsoluteUri == new Uri(url2).AbsoluteUri)
                                                 {
                                                     upResult = CONST_OK;
                                                     // Only a parent page that answered 2xx at its own
@@ -708,7 +708,7 @@ namespace FavoriteLinkChecker
                                                 {
                                                     upResult = CONST_REDIRECT;
                                                 }
-                                                else if (subRes.RequestMessage.RequestUri.AbsoluteUri == url2)
+                                                else if (subRes.RequestMessage.RequestUri.AbsoluteUri == new Uri(url2).AbsoluteUri)
                                                 {
                                                     upResult = CONST_OK;
                                                     str = await subRes.Content.ReadAsStringAsync();

@@ -447,7 +447,7 @@ namespace FavoriteLinkChecker
 												//URL通信先とリクエストしたURLが一緒なら
 												else
 												{
-													if(response2.RequestMessage.RequestUri.AbsoluteUri == url2)
+													if(response2.RequestMessage.RequestUri.AbsoluteUri == new Uri(url2).AbsoluteUri)
 													{
 														result2 = CONST_OK;
 														
@@ -651,7 +651,7 @@ namespace FavoriteLinkChecker
 												else
 												{
 													//URL通信先とリクエストしたURLが一緒なら
-													if(response.RequestMessage.RequestUri.AbsoluteUri == url2)
+													if(response.RequestMessage.RequestUri.AbsoluteUri == new Uri(url2).AbsoluteUri)
 													{
 														result2 = CONST_OK;
 														

@@ -649,7 +649,7 @@ namespace FavoriteLinkChecker
                                             strRedirectURL = res2.RequestMessage.RequestUri.AbsoluteUri; //二重になるのでリダイレクトが終わって最終アクセスしたURLを保存しておく
                                             strUpperResult = CONST_REDIRECT;
                                         }
-                                        else if (res2.RequestMessage.RequestUri.AbsoluteUri == strUpperURL)
+                                        else if (res2.RequestMessage.RequestUri.AbsoluteUri == new Uri(strUpperURL).AbsoluteUri)
                                         {
                                             //正常系
                                             strUpperResult = CONST_OK;
@@ -843,7 +843,7 @@ namespace FavoriteLinkChecker
                                         {
                                             strUpperResult = CONST_REDIRECT;
                                         }
-                                        else if (res.RequestMessage.RequestUri.AbsoluteUri == strUpperURL)
+                                        else if (res.RequestMessage.RequestUri.AbsoluteUri == new Uri(strUpperURL).AbsoluteUri)
                                         {
                                             //正常系
                                             strUpperResult = CONST_OK;

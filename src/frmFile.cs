@@ -415,7 +415,7 @@ namespace FavoriteLinkChecker
                                                     {
                                                         // A 2xx whose final URL differs from upURL means
                                                         // redirects were followed, so it counts as R.
-                                                        if (res2.RequestMessage.RequestUri.AbsoluteUri == upURL)
+                                                        if (res2.RequestMessage.RequestUri.AbsoluteUri == new Uri(upURL).AbsoluteUri)
                                                         {
                                                             upResult = CONST_OK;
                                                             strContent = await res2.Content.ReadAsStringAsync();
@@ -629,7 +629,7 @@ namespace FavoriteLinkChecker
                                                     }
                                                     else
                                                     {
-                                                        if (res2.RequestMessage.RequestUri.AbsoluteUri == upURL)
+                                                        if (res2.RequestMessage.RequestUri.AbsoluteUri == new Uri(upURL).AbsoluteUri)
                                                         {
                                                             upResult = CONST_OK;
 

@@ -681,7 +681,7 @@ namespace FavoriteLinkChecker
                                                     redirectURL = res2.RequestMessage.RequestUri.AbsoluteUri;
                                                     result_parent = CONST_REDIRECT;
                                                 }
-                                                else if (res2.RequestMessage.RequestUri.AbsoluteUri == url_parent)
+                                                else if (res2.RequestMessage.RequestUri.AbsoluteUri == new Uri(url_parent).AbsoluteUri)
                                                 {
                                                     result_parent = CONST_OK;
                                                     // The body is read only when the parent answers ○,
@@ -871,7 +871,7 @@ namespace FavoriteLinkChecker
                                                     // リダイレクト
                                                     result_parent = CONST_REDIRECT;
                                                 }
-                                                else if (res2.RequestMessage.RequestUri.AbsoluteUri == url_parent)
+                                                else if (res2.RequestMessage.RequestUri.AbsoluteUri == new Uri(url_parent).AbsoluteUri)
                                                 {
                                                     result_parent = CONST_OK;
                                                     conntent = await res2.Content.ReadAsStringAsync();

@@ -555,7 +555,7 @@ namespace FavoriteLinkChecker
                                                 else
                                                 {
                                                     // きちんとアクセスできた場合
-                                                    if (responseUp.RequestMessage.RequestUri.AbsoluteUri == urlUpper)
+                                                    if (responseUp.RequestMessage.RequestUri.AbsoluteUri == new Uri(urlUpper).AbsoluteUri)
                                                     {
                                                         resultUpper = CONST_OK;
                                                         strBuf = await responseUp.Content.ReadAsStringAsync();
@@ -757,7 +757,7 @@ namespace FavoriteLinkChecker
                                                 else
                                                 {
                                                     // きちんとアクセスできた場合
-                                                    if (response.RequestMessage.RequestUri.AbsoluteUri == urlUpper)
+                                                    if (response.RequestMessage.RequestUri.AbsoluteUri == new Uri(urlUpper).AbsoluteUri)
                                                     {
                                                         resultUpper = CONST_OK;
                                                         strBuf = await response.Content.ReadAsStringAsync();

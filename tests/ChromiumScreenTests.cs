@@ -143,12 +143,15 @@ namespace FavoriteLinkChecker.Tests
         [MemberData(nameof(Screens))]
         public void ParentDirectoryOptionFillsTheParentColumns(Type screen)
         {
-            using Form form = Open(screen);
+            using Form form = Open(screen, Bar(new[] { Item(5, "OK page", server.Url + "ok"), Item(6, "Missing page", server.Url + "docs/notfound/"),
+                Item(7, "Missing root page", server.Url + "notfound") }));
             screen.GetProperty("CheckUpDirectory").SetValue(form, true);
             Ui.Check(form, 1);
             Assert.Equal(server.Url + "docs", Cell(form, "Missing page", "UpURL"));
             Assert.Equal("○", Cell(form, "Missing page", "UpResult"));
             Assert.Equal("Test page", Cell(form, "Missing page", "UpTitle"));
+            // The site root, given without its slash, is the address that answered.
+            Assert.Equal(new[] { server.Url.TrimEnd('/'), "○", "Test page" }, new[] { "UpURL", "UpResult", "UpTitle" }.Select(c => Cell(form, "Missing root page", c)));
             Assert.Equal("", Cell(form, "OK page", "UpResult"));
         }
 

@@ -22,12 +22,12 @@ namespace FavoriteLinkChecker.Tests
             home.Dispose();
         }
 
-        frmEdge Open()
+        frmEdge Open(params (string Title, string Url, bool Deleted, bool Folder)[] more)
         {
-            database = home.Edge(("OK page", server.Url + "ok", false, false), ("Missing page", server.Url + "docs/notfound/", false, false),
+            database = home.Edge(new[] { ("OK page", server.Url + "ok", false, false), ("Missing page", server.Url + "docs/notfound/", false, false),
                 ("Server error", server.Url + "error", false, false), ("Moved page", server.Url + "redirect", false, false),
                 ("Slow page", server.Url + "slow", false, false), ("Refused", server.Refused, false, false),
-                ("OK page again", server.Url + "ok", false, false), ("Deleted", server.Url + "deleted", true, false), ("Folder", "", false, true));
+                ("OK page again", server.Url + "ok", false, false), ("Deleted", server.Url + "deleted", true, false), ("Folder", "", false, true) }.Concat(more).ToArray());
             frmEdge form = new();
             form.Show();
             return form;
@@ -91,13 +91,14 @@ namespace FavoriteLinkChecker.Tests
         [Fact]
         public void ParentDirectoryBoxFillsTheParentColumns()
         {
-            using frmEdge form = Open();
+            using frmEdge form = Open(("Missing root page", server.Url + "notfound", false, false));
             Assert.True(Ui.Get<CheckBox>(form, "ckbCheckUpDirectory").Visible);
             Ui.Get<CheckBox>(form, "ckbCheckUpDirectory").Checked = true;
             Ui.Check(form, 1000);
             Assert.Equal(server.Url + "docs", Cell(Row(form, "Missing page"), "UpURL").Value);
             Assert.Equal("○", Cell(Row(form, "Missing page"), "UpResult").Value);
             Assert.Equal("Test page", Cell(Row(form, "Missing page"), "UpTitle").Value);
+            Assert.Equal(new object[] { server.Url.TrimEnd('/'), "○", "Test page" }, new[] { "UpURL", "UpResult", "UpTitle" }.Select(c => Cell(Row(form, "Missing root page"), c).Value));
         }
 
         [Fact]

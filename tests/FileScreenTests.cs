@@ -24,9 +24,9 @@ namespace FavoriteLinkChecker.Tests
             + $"{server.Url}slow\n{server.Refused}\n<a href=\"{server.Url}ok\">again</a>\n";
 
         /// <summary>Opens the file screen and loads the file through ファイル選択 and the file setting dialog.</summary>
-        frmFile Open(string encoding = "UTF-8")
+        frmFile Open(string encoding = "UTF-8", string more = "")
         {
-            File.WriteAllText(file, Text(), Encoding.GetEncoding(encoding));
+            File.WriteAllText(file, Text() + more, Encoding.GetEncoding(encoding));
             frmFile form = new();
             form.Show();
             Choose(form, file, encoding);
@@ -112,10 +112,11 @@ namespace FavoriteLinkChecker.Tests
         [Fact]
         public void ParentDirectoryOptionFillsTheParentColumns()
         {
-            using frmFile form = Open();
+            using frmFile form = Open("UTF-8", server.Url + "notfound\n");
             form.CheckUpDirectory = true;
             Ui.Check(form, 1);
             Assert.Equal(new object[] { server.Url + "docs", "○", "Test page" }, new[] { "UpURL", "UpResult", "UpTitle" }.Select(c => Row(form, server.Url + "docs/notfound/").Cells[c].Value));
+            Assert.Equal(new object[] { server.Url.TrimEnd('/'), "○", "Test page" }, new[] { "UpURL", "UpResult", "UpTitle" }.Select(c => Row(form, server.Url + "notfound").Cells[c].Value));
         }
 
         [Fact]
