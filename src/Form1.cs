@@ -586,7 +586,12 @@ namespace FavoriteLinkChecker
                                     }
                                     catch (System.Net.Http.HttpRequestException e)
                                     {
-                                        if (e.StatusCode == System.Net.HttpStatusCode.RequestTimeout ||
+                                        if (e.StatusCode == null)
+                                        {
+                                            // No response arrived, so the parent cannot be judged.
+                                            upResult = CONST_HATENA;
+                                        }
+                                        else if (e.StatusCode == System.Net.HttpStatusCode.RequestTimeout ||
                                                                 e.StatusCode == System.Net.HttpStatusCode.GatewayTimeout)
                                         {
                                             upResult = CONST_TIMEOUT;

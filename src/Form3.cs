@@ -559,7 +559,12 @@ namespace FavoriteLinkChecker
                                         }
                                         catch (HttpRequestException ex)
                                         {
-                                            if (ex.StatusCode == HttpStatusCode.RequestTimeout || ex.StatusCode == HttpStatusCode.GatewayTimeout)
+                                            if (ex.StatusCode == null)
+                                            {
+                                                // No response arrived, so the parent cannot be judged.
+                                                upResult = CONST_HATENA;
+                                            }
+                                            else if (ex.StatusCode == HttpStatusCode.RequestTimeout || ex.StatusCode == HttpStatusCode.GatewayTimeout)
                                             {
                                                 upResult = CONST_TIMEOUT;
                                             }

@@ -483,7 +483,12 @@ namespace FavoriteLinkChecker
 										catch (HttpRequestException err)
 										{
 											//ステータスコードが不明な状態
-											if(err.StatusCode == HttpStatusCode.RequestTimeout || err.StatusCode ==  HttpStatusCode.GatewayTimeout)
+											if(err.StatusCode == null)
+											{
+												// No response arrived, so the parent cannot be judged.
+												result2 = CONST_HATENA;
+											}
+											else if(err.StatusCode == HttpStatusCode.RequestTimeout || err.StatusCode ==  HttpStatusCode.GatewayTimeout)
 											{
 												result2 = CONST_TIMEOUT;
 											}

@@ -686,7 +686,12 @@ namespace FavoriteLinkChecker
                                 catch (HttpRequestException e)
                                 {
                                     //HTTPで拡張コードでうまく拾えている場合はここで処理を行うらしい
-                                    if (e.StatusCode == HttpStatusCode.RequestTimeout || e.StatusCode == HttpStatusCode.GatewayTimeout)
+                                    if (e.StatusCode == null)
+                                    {
+                                        // No response arrived, so the parent cannot be judged.
+                                        strUpperResult = CONST_HATENA;
+                                    }
+                                    else if (e.StatusCode == HttpStatusCode.RequestTimeout || e.StatusCode == HttpStatusCode.GatewayTimeout)
                                     {
                                         strUpperResult = CONST_TIMEOUT;
                                     }

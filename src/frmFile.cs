@@ -448,7 +448,12 @@ namespace FavoriteLinkChecker
                                             }
                                             catch (System.Net.Http.HttpRequestException ex)
                                             {
-                                                if ((ex.StatusCode == System.Net.HttpStatusCode.RequestTimeout) || (ex.StatusCode == System.Net.HttpStatusCode.GatewayTimeout))
+                                                if (ex.StatusCode == null)
+                                                {
+                                                    // No response arrived, so the parent cannot be judged.
+                                                    upResult = CONST_HATENA;
+                                                }
+                                                else if ((ex.StatusCode == System.Net.HttpStatusCode.RequestTimeout) || (ex.StatusCode == System.Net.HttpStatusCode.GatewayTimeout))
                                                 {
                                                     upResult = CONST_TIMEOUT; //タイムアウト
                                                 }

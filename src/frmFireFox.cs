@@ -717,7 +717,12 @@ namespace FavoriteLinkChecker
                                         }
                                         catch (HttpRequestException err)
                                         {
-                                            if (err.StatusCode == System.Net.HttpStatusCode.RequestTimeout || err.StatusCode == System.Net.HttpStatusCode.GatewayTimeout)
+                                            if (err.StatusCode == null)
+                                            {
+                                                // No response arrived, so the parent cannot be judged.
+                                                result_parent = CONST_HATENA;
+                                            }
+                                            else if (err.StatusCode == System.Net.HttpStatusCode.RequestTimeout || err.StatusCode == System.Net.HttpStatusCode.GatewayTimeout)
                                             {
                                                 // タイムアウト
                                                 result_parent = CONST_TIMEOUT;

@@ -592,7 +592,12 @@ namespace FavoriteLinkChecker
                                         }
                                         catch (HttpRequestException eu)
                                         {
-                                            if (eu.StatusCode == HttpStatusCode.RequestTimeout || eu.StatusCode == HttpStatusCode.GatewayTimeout)
+                                            if (eu.StatusCode == null)
+                                            {
+                                                // No response arrived, so the parent cannot be judged.
+                                                resultUpper = CONST_HATENA;
+                                            }
+                                            else if (eu.StatusCode == HttpStatusCode.RequestTimeout || eu.StatusCode == HttpStatusCode.GatewayTimeout)
                                             {
                                                 resultUpper = CONST_TIMEOUT;
                                             }

@@ -144,7 +144,7 @@ namespace FavoriteLinkChecker.Tests
         public void ParentDirectoryOptionFillsTheParentColumns(Type screen)
         {
             using Form form = Open(screen, Bar(new[] { Item(5, "OK page", server.Url + "ok"), Item(6, "Missing page", server.Url + "docs/notfound/"),
-                Item(7, "Missing root page", server.Url + "notfound") }));
+                Item(7, "Missing root page", server.Url + "notfound"), Item(8, "Missing page of a dropped parent", server.MissingUnderDroppedParent) }));
             screen.GetProperty("CheckUpDirectory").SetValue(form, true);
             Ui.Check(form, 1);
             Assert.Equal(server.Url + "docs", Cell(form, "Missing page", "UpURL"));
@@ -152,6 +152,7 @@ namespace FavoriteLinkChecker.Tests
             Assert.Equal("Test page", Cell(form, "Missing page", "UpTitle"));
             // The site root, given without its slash, is the address that answered.
             Assert.Equal(new[] { server.Url.TrimEnd('/'), "○", "Test page" }, new[] { "UpURL", "UpResult", "UpTitle" }.Select(c => Cell(form, "Missing root page", c)));
+            Assert.Equal(new[] { "×", "△" }, new[] { "Result", "UpResult" }.Select(c => Cell(form, "Missing page of a dropped parent", c)));
             Assert.Equal("", Cell(form, "OK page", "UpResult"));
         }
 

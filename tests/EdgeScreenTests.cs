@@ -91,7 +91,7 @@ namespace FavoriteLinkChecker.Tests
         [Fact]
         public void ParentDirectoryBoxFillsTheParentColumns()
         {
-            using frmEdge form = Open(("Missing root page", server.Url + "notfound", false, false));
+            using frmEdge form = Open(("Missing root page", server.Url + "notfound", false, false), ("Missing page of a dropped parent", server.MissingUnderDroppedParent, false, false));
             Assert.True(Ui.Get<CheckBox>(form, "ckbCheckUpDirectory").Visible);
             Ui.Get<CheckBox>(form, "ckbCheckUpDirectory").Checked = true;
             Ui.Check(form, 1000);
@@ -99,6 +99,7 @@ namespace FavoriteLinkChecker.Tests
             Assert.Equal("○", Cell(Row(form, "Missing page"), "UpResult").Value);
             Assert.Equal("Test page", Cell(Row(form, "Missing page"), "UpTitle").Value);
             Assert.Equal(new object[] { server.Url.TrimEnd('/'), "○", "Test page" }, new[] { "UpURL", "UpResult", "UpTitle" }.Select(c => Cell(Row(form, "Missing root page"), c).Value));
+            Assert.Equal(new object[] { "×", "△" }, new[] { "Result", "UpResult" }.Select(c => Cell(Row(form, "Missing page of a dropped parent"), c).Value));
         }
 
         [Fact]

@@ -112,11 +112,12 @@ namespace FavoriteLinkChecker.Tests
         [Fact]
         public void ParentDirectoryOptionFillsTheParentColumns()
         {
-            using frmFile form = Open("UTF-8", server.Url + "notfound\n");
+            using frmFile form = Open("UTF-8", server.Url + "notfound\n" + server.MissingUnderDroppedParent + "\n");
             form.CheckUpDirectory = true;
             Ui.Check(form, 1);
             Assert.Equal(new object[] { server.Url + "docs", "○", "Test page" }, new[] { "UpURL", "UpResult", "UpTitle" }.Select(c => Row(form, server.Url + "docs/notfound/").Cells[c].Value));
             Assert.Equal(new object[] { server.Url.TrimEnd('/'), "○", "Test page" }, new[] { "UpURL", "UpResult", "UpTitle" }.Select(c => Row(form, server.Url + "notfound").Cells[c].Value));
+            Assert.Equal(new object[] { "×", "△" }, new[] { "Result", "UpResult" }.Select(c => Row(form, server.MissingUnderDroppedParent).Cells[c].Value));
         }
 
         [Fact]

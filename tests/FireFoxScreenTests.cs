@@ -140,11 +140,12 @@ namespace FavoriteLinkChecker.Tests
         [Fact]
         public void ParentDirectoryOptionFillsTheParentColumns()
         {
-            using Form form = Open(0, server.Url + "notfound");
+            using Form form = Open(0, server.Url + "notfound", server.MissingUnderDroppedParent);
             ((frmFireFox)form).CheckUpDirectory = true;
             Ui.Check(form, 1);
             Assert.Equal(new object[] { server.Url + "docs", "○", "Test page" }, new[] { "UpURL", "UpResult", "UpTitle" }.Select(c => Row(form, "Missing page").Cells[c].Value));
             Assert.Equal(new object[] { server.Url.TrimEnd('/'), "○", "Test page" }, new[] { "UpURL", "UpResult", "UpTitle" }.Select(c => Row(form, server.Url + "notfound").Cells[c].Value));
+            Assert.Equal(new object[] { "×", "△" }, new[] { "Result", "UpResult" }.Select(c => Row(form, server.MissingUnderDroppedParent).Cells[c].Value));
         }
 
         [Fact]

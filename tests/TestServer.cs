@@ -32,6 +32,9 @@ namespace FavoriteLinkChecker.Tests
         /// </summary>
         public string HttpsOnly => $"http://127.0.0.1:{((IPEndPoint)secure.LocalEndpoint).Port}/secure";
 
+        /// <summary>A 404 page on the port of HttpsOnly, whose parent folder /drop, asked over http, is closed unanswered.</summary>
+        public string MissingUnderDroppedParent => $"http://127.0.0.1:{((IPEndPoint)secure.LocalEndpoint).Port}/drop/x/notfound";
+
         /// <summary>As HttpsOnly, but the https request gets no answer for 3 seconds.</summary>
         public string HttpsSlow => $"http://127.0.0.1:{((IPEndPoint)stalled.LocalEndpoint).Port}/secure";
 
@@ -73,9 +76,16 @@ namespace FavoriteLinkChecker.Tests
                     {
                         NetworkStream stream = client.GetStream();
                         byte[] first = new byte[1];
-                        // A plain http request is closed unanswered; a TLS handshake starts with 0x16.
+                        // A plain http request is closed unanswered, but for a /notfound path, which gets 404; a TLS
+                        // handshake starts with 0x16.
                         if (await stream.ReadAsync(first, 0, 1) != 1 || first[0] != 0x16)
                         {
+                            byte[] request = new byte[4096];
+                            if (Encoding.ASCII.GetString(request, 0, await stream.ReadAsync(request, 0, request.Length)).Split('\n')[0].Contains("/notfound"))
+                            {
+                                byte[] notFound = Encoding.ASCII.GetBytes("HTTP/1.1 404 Not Found\r\nContent-Length: 0\r\nConnection: close\r\n\r\n");
+                                await stream.WriteAsync(notFound, 0, notFound.Length);
+                            }
                             return;
                         }
                         if (!reply)
