@@ -1511,9 +1511,10 @@ namespace FavoriteLinkChecker
             //リダイレクトを抹消する
             for (int i = 0; i < this.dataGridView1.Rows.Count; i++)
             {
-                // A rewrite needs the ReplaceRedirect option, NotReplaceFlag unset and Result R.
-                // The new URL comes from RedirectURL.
-                if (ReplaceRedirect && !(bool)dataGridView1.Rows[i].Cells[CONST_NOT_REPLACE_COLUMN_NAME].Value && dataGridView1.Rows[i].Cells[CONST_RESULT_COLUMN_NAME].Value.ToString() == CONST_REDIRECT)
+                // A rewrite needs the ReplaceRedirect option, NotReplaceFlag unset and Result R, and
+                // a file that the first pass did not delete. The new URL comes from RedirectURL.
+                if (ReplaceRedirect && !(bool)dataGridView1.Rows[i].Cells[CONST_NOT_REPLACE_COLUMN_NAME].Value && dataGridView1.Rows[i].Cells[CONST_RESULT_COLUMN_NAME].Value.ToString() == CONST_REDIRECT
+                    && !((bool)dataGridView1.Rows[i].Cells[CONST_DELETE_COLUMN_NAME].Value && !(bool)dataGridView1.Rows[i].Cells[CONST_STAY_COLUMN_NAME].Value))
                 {
                     string url = dataGridView1.Rows[i].Cells[CONST_URL_COLUMN_NAME].Value.ToString();
                     string newUrl = dataGridView1.Rows[i].Cells[CONST_REDIRECT_URL_COLUMN_NAME].Value.ToString();

@@ -1213,9 +1213,11 @@ namespace FavoriteLinkChecker
                 {
                     if (ReplaceRedirect && !((bool)dataGridView1.Rows[i].Cells[CONST_NOT_REPLACE_COLUMN_NAME].Value) && dataGridView1.Rows[i].Cells[CONST_RESULT_COLUMN_NAME].Value.ToString() == CONST_REDIRECT)
                     {
-                        // The original URL is escaped so that it matches literally.
-                        Regex regReplace = new Regex(Regex.Escape(dataGridView1.Rows[i].Cells[CONST_URL_COLUMN_NAME].Value.ToString()));
-                        _strBookmark = regReplace.Replace(_strBookmark, dataGridView1.Rows[i].Cells[CONST_REDIRECT_URL_COLUMN_INDEX].Value.ToString());
+                        // The original URL is escaped so that it matches literally, and only as a whole
+                        // quoted value, so a longer URL that starts with it stays; "$" in the new URL is
+                        // doubled so that it is written as it is.
+                        Regex regReplace = new Regex(@"""" + Regex.Escape(dataGridView1.Rows[i].Cells[CONST_URL_COLUMN_NAME].Value.ToString()) + @"""");
+                        _strBookmark = regReplace.Replace(_strBookmark, @"""" + dataGridView1.Rows[i].Cells[CONST_REDIRECT_URL_COLUMN_INDEX].Value.ToString().Replace("$", "$$") + @"""");
                     }
                 }
             }

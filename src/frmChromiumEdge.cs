@@ -1177,8 +1177,9 @@ namespace FavoriteLinkChecker
 				{
 					if(ReplaceRedirect && !(bool)dataGridView1.Rows[i].Cells[CONST_NOT_REPLACE_COLUMN_NAME].Value && dataGridView1.Rows[i].Cells[CONST_RESULT_COLUMN_NAME].Value.ToString() == CONST_REDIRECT)
 					{
-						Regex rRedirect = new Regex(Regex.Escape(dataGridView1.Rows[i].Cells[CONST_URL_COLUMN_NAME].Value.ToString()));
-						_strBookmark = rRedirect.Replace(_strBookmark,dataGridView1.Rows[i].Cells[CONST_REDIRECT_URL_COLUMN_INDEX].Value.ToString());
+						//URL全体が引用符で囲まれた値だけを置き換え、置き換え後のURLの$はそのまま書く
+						Regex rRedirect = new Regex("\"" + Regex.Escape(dataGridView1.Rows[i].Cells[CONST_URL_COLUMN_NAME].Value.ToString()) + "\"");
+						_strBookmark = rRedirect.Replace(_strBookmark,"\"" + dataGridView1.Rows[i].Cells[CONST_REDIRECT_URL_COLUMN_INDEX].Value.ToString().Replace("$", "$$") + "\"");
 					}
 				}
 			}

@@ -1548,10 +1548,11 @@ namespace FavoriteLinkChecker
                 {
                     if (this.ReplaceRedirect && !(bool)dataGridView1.Rows[i].Cells[CONST_NOT_REPLACE_COLUMN_NAME].Value && dataGridView1.Rows[i].Cells[CONST_RESULT_COLUMN_NAME].Value.ToString() == CONST_REDIRECT)
                     {
-                        // Unlike the removals above, this pattern has no delimiter lookarounds, so
-                        // every occurrence of the text is rewritten wherever it appears.
-                        Regex r = new Regex(Regex.Escape(dataGridView1.Rows[i].Cells[CONST_URL_COLUMN_NAME].Value.ToString()));
-                        _strBookmark = r.Replace(this._strBookmark, dataGridView1.Rows[i].Cells[CONST_REDIRECT_URL_COLUMN_INDEX].Value.ToString());
+                        // As in the removals above, the delimiter lookarounds match the whole URL only,
+                        // so a longer URL that starts with it stays; "$" in the new URL is doubled so
+                        // that it is written as it is.
+                        Regex r = new Regex(@"(?<=[><""'" + "\n\r" + @"\p{Z}])" + Regex.Escape(dataGridView1.Rows[i].Cells[CONST_URL_COLUMN_NAME].Value.ToString()) + @"(?=[><""'" + "\n\r" + @"\p{Z}])");
+                        _strBookmark = r.Replace(this._strBookmark, dataGridView1.Rows[i].Cells[CONST_REDIRECT_URL_COLUMN_INDEX].Value.ToString().Replace("$", "$$"));
                     }
                 }
             }

@@ -1710,8 +1710,9 @@ namespace FavoriteLinkChecker
             //リダイレクトURL 置き換え処理
             if (ReplaceRedirect)
             {
-                // Replacement runs after the deletions, on the remaining text. Every literal
-                // occurrence of the address is replaced with the RedirectURL cell.
+                // Replacement runs after the deletions, on the remaining text. Every occurrence of
+                // the address as a whole quoted value is replaced with the RedirectURL cell, whose
+                // "$" is doubled so that it is written as it is.
                 for (int i = 0; i < dataGridView1.Rows.Count; i++)
                 {
                     // ResultがRのこと、チェックが外れていることを確認して置き換え
@@ -1719,8 +1720,8 @@ namespace FavoriteLinkChecker
                         && !(bool)dataGridView1.Rows[i].Cells[CONST_NOT_REPLACE_COLUMN_NAME].Value 
                         && dataGridView1.Rows[i].Cells[CONST_RESULT_COLUMN_INDEX].Value.ToString() == CONST_REDIRECT)
                     {
-                        Regex re = new Regex(Regex.Escape(dataGridView1.Rows[i].Cells[CONST_URL_COLUMN_NAME].Value.ToString()));
-                        _strBookmark = re.Replace(_strBookmark, dataGridView1.Rows[i].Cells[CONST_REDIRECT_URL_COLUMN_INDEX].Value.ToString());
+                        Regex re = new Regex("\"" + Regex.Escape(dataGridView1.Rows[i].Cells[CONST_URL_COLUMN_NAME].Value.ToString()) + "\"");
+                        _strBookmark = re.Replace(_strBookmark, "\"" + dataGridView1.Rows[i].Cells[CONST_REDIRECT_URL_COLUMN_INDEX].Value.ToString().Replace("$", "$$") + "\"");
                     }
                 }
             }

@@ -211,6 +211,19 @@ namespace FavoriteLinkChecker.Tests
 
         [Theory]
         [MemberData(nameof(Screens))]
+        public void ReplacingARedirectRewritesThatWholeUrlOnly(Type screen)
+        {
+            using Form form = Open(screen, Bar(new[] { Item(5, "Moved with a dollar", server.Url + "redirect?a=$0"), Item(6, "Moved page", server.Url + "redirect"),
+                Item(7, "Moved page below", server.Url + "redirect/below") }));
+            screen.GetProperty("ReplaceRedirect").SetValue(form, true);
+            Ui.Check(form, 1);
+            Row(form, "Moved page below").Cells["NotReplaceFlag"].Value = true;
+            Ui.Click(form, "btnRemove");
+            Assert.Equal(new[] { "Moved with a dollar|" + server.Url + "ok?a=$0", "Moved page|" + server.Url + "ok", "Moved page below|" + server.Url + "redirect/below" }, Saved());
+        }
+
+        [Theory]
+        [MemberData(nameof(Screens))]
         public void DuplicationKeepsOneCopyAndReloads(Type screen)
         {
             using Form form = Open(screen);

@@ -144,6 +144,17 @@ namespace FavoriteLinkChecker.Tests
         }
 
         [Fact]
+        public void ReplacingARedirectRewritesThatWholeUrlOnly()
+        {
+            using frmFile form = Open("UTF-8", $"{server.Url}redirect?a=$0\n{server.Url}redirect/below\n");
+            form.ReplaceRedirect = true;
+            Ui.Check(form, 1);
+            Row(form, server.Url + "redirect/below").Cells["NotReplaceFlag"].Value = true;
+            Ui.Click(form, "btnRemove");
+            Assert.Equal(new[] { server.Url + "ok", server.Url + "ok?a=$0", server.Url + "redirect/below" }, SavedUrls().Skip(3).Take(1).Concat(SavedUrls().Skip(7)));
+        }
+
+        [Fact]
         public void RemoveAfterSortingRemovesTheBrokenLink()
         {
             using frmFile form = Open();

@@ -12,7 +12,7 @@ namespace FavoriteLinkChecker.Tests
 {
     /// <summary>
     /// A local web server for the link checks: a path with /notfound answers 404, /error* 500, /redirect* a 302 to
-    /// /ok, /slow* a page after 3 seconds, and every other path a 200 page with a title.
+    /// /ok with the same query, /slow* a page after 3 seconds, and every other path a 200 page with a title.
     /// </summary>
     public sealed class TestServer : IDisposable
     {
@@ -171,7 +171,7 @@ namespace FavoriteLinkChecker.Tests
             else if (path.StartsWith("/redirect"))
             {
                 response.StatusCode = 302;
-                response.RedirectLocation = Url + "ok";
+                response.RedirectLocation = Url + "ok" + context.Request.Url.Query;
             }
             else if (path.StartsWith("/slow"))
             {
