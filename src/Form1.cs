@@ -1669,6 +1669,8 @@ namespace FavoriteLinkChecker
             btnDuplication.Enabled = false; ;
             btnRemove.Enabled = false;
             btnStart.Enabled = false;
+            // _dicURL tells URLs apart by case, so the filter below compares them the same way.
+            _dt.CaseSensitive = true;
             foreach (var key in _dicURL.Keys)
             {
                 if (_dicURL[key] > 1)

@@ -2379,6 +2379,8 @@ namespace FavoriteLinkChecker
 
             //削除対象データの抽出処理
             //最初にヒットした行以外削除対象とする
+            // _dicURL tells URLs apart by case, so the filter below compares them the same way.
+            this._dt.CaseSensitive = true;
             foreach (string strKey in this._dicURL.Keys)
             {
                 // Only URLs that occur more than once produce targets.

@@ -1675,6 +1675,8 @@ namespace FavoriteLinkChecker
             System.Data.SQLite.SQLiteConnectionStringBuilder builder = new System.Data.SQLite.SQLiteConnectionStringBuilder();
             builder.DataSource = strRootPath + @"\" + CONST_BOOKMARK_FILE_NAME;
 
+            // _dicURL tells URLs apart by case, so the filter below compares them the same way.
+            _dt.CaseSensitive = true;
             foreach (string url in _dicURL.Keys)
             {
                 // Only URLs seen more than once are touched. _dicURL comes from the last load, so

@@ -135,11 +135,12 @@ namespace FavoriteLinkChecker.Tests
         [Fact]
         public void DuplicationFlagsLaterCopiesAndReloads()
         {
-            using frmEdge form = Open();
+            using frmEdge form = Open(("OK page in capitals", server.Url + "OK", false, false));
             Ui.Click(form, "btnDuplication");
             Assert.Equal("OK page again|FF+date", Saved()[6]);
             Assert.Equal("OK page|00", Saved()[0]);
-            Assert.Equal(6, Ui.Grid(form).Rows.Count);
+            Assert.Equal("OK page in capitals|00", Saved()[9]);
+            Assert.Equal(7, Ui.Grid(form).Rows.Count);
             Assert.Equal("重複数は0件です", Ui.Get<Label>(form, "lblErrorNumber").Text);
         }
 

@@ -174,11 +174,13 @@ namespace FavoriteLinkChecker.Tests
         [Fact]
         public void DuplicationKeepsOneBookmarkPerUrl()
         {
-            using Form form = Open();
+            using Form form = Open(0, server.Url + "OK");
             Ui.Click(form, "btnDuplication");
             Assert.Equal("1", Query("SELECT count(*) FROM moz_bookmarks WHERE fk = 1"));
             Assert.Equal("1", Query("SELECT foreign_count FROM moz_places WHERE id = 1"));
-            Assert.Equal(6, Ui.Grid(form).Rows.Count);
+            // The same address in other letter case is another URL, and it stays.
+            Assert.Equal("1", Query("SELECT count(*) FROM moz_bookmarks WHERE fk = 100"));
+            Assert.Equal(7, Ui.Grid(form).Rows.Count);
             Assert.Equal("重複数は0件です", Ui.Get<Label>(form, "lblErrorNumber").Text);
         }
 
