@@ -1405,10 +1405,11 @@ namespace FavoriteLinkChecker
         {
 
             // Columns are matched by DataPropertyName, so this keeps working if the grid columns
-            // are reordered. Header clicks have RowIndex -1 and are excluded.
+            // are reordered. Header clicks have RowIndex -1 and are excluded. The browser is named
+            // without its folder, so it is started through the shell, which finds it.
             if (e.RowIndex >= 0 && dataGridView1.Columns[e.ColumnIndex].DataPropertyName == CONST_URL_COLUMN_NAME)
             {
-                System.Diagnostics.Process.Start(_browser, dataGridView1.Rows[e.RowIndex].Cells[e.ColumnIndex].Value.ToString());
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(_browser, dataGridView1.Rows[e.RowIndex].Cells[e.ColumnIndex].Value.ToString()) { UseShellExecute = true });
             }
             else if (e.RowIndex >= 0 && dataGridView1.Columns[e.ColumnIndex].DataPropertyName == CONST_REDIRECT_URL_COLUMN_NAME)
             {
@@ -1418,7 +1419,7 @@ namespace FavoriteLinkChecker
                 {
                     if (dataGridView1.Rows[e.RowIndex].Cells[e.ColumnIndex].Value.ToString().StartsWith("http"))
                     {
-                        System.Diagnostics.Process.Start(_browser, dataGridView1.Rows[e.RowIndex].Cells[e.ColumnIndex].Value.ToString());
+                        System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(_browser, dataGridView1.Rows[e.RowIndex].Cells[e.ColumnIndex].Value.ToString()) { UseShellExecute = true });
                     }
                 }
             }
@@ -1428,7 +1429,7 @@ namespace FavoriteLinkChecker
                 {
                     if (dataGridView1.Rows[e.RowIndex].Cells[e.ColumnIndex].Value.ToString().StartsWith("http"))
                     {
-                        System.Diagnostics.Process.Start(_browser, dataGridView1.Rows[e.RowIndex].Cells[e.ColumnIndex].Value.ToString());
+                        System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(_browser, dataGridView1.Rows[e.RowIndex].Cells[e.ColumnIndex].Value.ToString()) { UseShellExecute = true });
                     }
                 }
             }
@@ -1586,7 +1587,7 @@ namespace FavoriteLinkChecker
         /// <param name="e"></param>
         private void btnOption_Click(object sender, EventArgs e)
         {
-            var opForm = new frmOption();
+            using var opForm = new frmOption();
             opForm.ShowDialog(this);
         }
         /// <summary>

@@ -1254,7 +1254,7 @@ namespace FavoriteLinkChecker
         /// <param name="e"></param>
         private void btnOption_Click(object sender, EventArgs e)
         {
-            frmOption fo = new frmOption();
+            using frmOption fo = new frmOption();
             fo.ShowDialog(this);
         }
 

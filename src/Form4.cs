@@ -59,7 +59,7 @@ namespace FavoriteLinkChecker
             //フォルダ以下のDefaultフォルダ検索
             GetProfileForChromium(FormKind.Vivaldi);
             // The dialog gets the same list instance this form fills, not a copy.
-            frmSelectProfile fm = new()
+            using frmSelectProfile fm = new()
             {
                 Kind = FormKind.Vivaldi,
                 Profiles = profiles
@@ -77,7 +77,7 @@ namespace FavoriteLinkChecker
         {
             GetProfileForChromium(FormKind.GoogleChrome);
             //選択画面を表示
-            frmSelectProfile fm = new()
+            using frmSelectProfile fm = new()
             {
                 Kind = FormKind.GoogleChrome,
                 Profiles = profiles
@@ -92,7 +92,7 @@ namespace FavoriteLinkChecker
         /// <param name="e"></param>
         private void btnEdge_Click(object sender, EventArgs e)
         {
-            frmEdge fm = new();
+            using frmEdge fm = new();
             fm.ShowDialog(this);
         }
 
@@ -103,19 +103,19 @@ namespace FavoriteLinkChecker
         /// <param name="e"></param>
         private void btnInternetExplorer_Click(object sender, EventArgs e)
         {
-            Form1 fm = new();
+            using Form1 fm = new();
             fm.ShowDialog(this);
         }
 
         private void btnInfo_Click(object sender, EventArgs e)
         {
-            Form2 fm = new();
+            using Form2 fm = new();
             fm.ShowDialog(this);
         }
 
         private void btnFile_Click(object sender, EventArgs e)
         {
-            frmFile fm = new();
+            using frmFile fm = new();
             fm.ShowDialog(this);
         }
 
@@ -171,9 +171,10 @@ namespace FavoriteLinkChecker
                     else if (line.StartsWith("Path="))
                     {
                         // Relative paths use forward slashes, e.g. "Profiles/ab12.default" becomes
-                        // "<AppData>\Mozilla\Firefox\Profiles\ab12.default".
+                        // "<AppData>\Mozilla\Firefox\Profiles\ab12.default"; an absolute path (a
+                        // profile with IsRelative=0) is kept as it is.
                         profDir = line.Substring(5).Replace("/", @"\");
-                        profile.path = $"{generalProfile}\\{profDir}";
+                        profile.path = Path.Combine(generalProfile, profDir);
                         // A profile counts as having bookmarks only if places.sqlite is in its
                         // folder.
                         profile.blnBookmarksExist = File.Exists(profile.path + "\\" + CONST_BOOKMARK_FILE_NAME);
@@ -186,7 +187,7 @@ namespace FavoriteLinkChecker
                 }
             }
 
-            frmSelectProfile frm = new()
+            using frmSelectProfile frm = new()
             {
                 Kind = FormKind.FireFox,
                 Profiles = profiles
@@ -203,7 +204,7 @@ namespace FavoriteLinkChecker
         {
             GetProfileForChromium(FormKind.MicrosoftEdge);
 
-            frmSelectProfile frm = new()
+            using frmSelectProfile frm = new()
             {
                 Kind = FormKind.MicrosoftEdge,
                 Profiles = profiles

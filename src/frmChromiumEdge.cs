@@ -1216,7 +1216,7 @@ namespace FavoriteLinkChecker
 		/// <param name="e">e</param>
 		private void btnOption_Click(object sender, EventArgs e)
 		{
-			frmOption frm = new frmOption();
+			using frmOption frm = new frmOption();
 			frm.ShowDialog(this);
 		}
 		#endregion

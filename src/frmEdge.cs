@@ -270,7 +270,8 @@ namespace FavoriteLinkChecker
 
         private void btnOption_Click(object sender, EventArgs e)
         {
-            new frmOption().ShowDialog(this);
+            using frmOption fo = new frmOption();
+            fo.ShowDialog(this);
         }
 
         /// <summary>

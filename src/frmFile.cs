@@ -1618,7 +1618,7 @@ namespace FavoriteLinkChecker
 
         private void btnOption_Click(object sender, EventArgs e)
         {
-            frmOption f = new frmOption();
+            using frmOption f = new frmOption();
             f.ShowDialog(this);
         }
 
@@ -1640,7 +1640,7 @@ namespace FavoriteLinkChecker
         {
             string s = string.Empty;
 
-            var frmFileSetting = new frmFileSetting();
+            using var frmFileSetting = new frmFileSetting();
             frmFileSetting.ShowDialog(this);
 
 

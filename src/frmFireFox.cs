@@ -1534,7 +1534,7 @@ namespace FavoriteLinkChecker
 
         private void btnOption_Click(object sender, EventArgs e)
         {
-            var frm = new frmOption();
+            using var frm = new frmOption();
 
             frm.ShowDialog(this);
         }

@@ -52,7 +52,7 @@ namespace FavoriteLinkChecker
             }
 
             ProfileInfo profile = Profiles[lvProfiles.SelectedIndices[0]];
-            Form frm = Kind switch
+            using Form frm = Kind switch
             {
                 FormKind.GoogleChrome => new Form3 { Profile = profile },
                 FormKind.MicrosoftEdge => new frmChromiumEdge { Profile = profile },

@@ -1781,7 +1781,7 @@ namespace FavoriteLinkChecker
         private void btnOption_Click(object sender, EventArgs e)
         {
             // Shown modally with this form as owner.
-            frmOption fo = new frmOption();
+            using frmOption fo = new frmOption();
 
             fo.ShowDialog(this);
         }
