@@ -174,6 +174,11 @@ namespace FavoriteLinkChecker
             // DoWork returns before any check has finished. Completed is what re-enables the
             // controls.
             DoWork();
+            // With no rows no check reports back, so the run ends here.
+            if (_dt.Rows.Count == 0)
+            {
+                Completed();
+            }
         }
 
         /// <summary>

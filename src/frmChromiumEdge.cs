@@ -265,6 +265,11 @@ namespace FavoriteLinkChecker
 			prgBar.Maximum = _dt.Rows.Count;
 			//チェック開始
 			DoWork();
+			//行がなければ結果を書くチェックもないので、ここで終える
+			if(_dt.Rows.Count == 0)
+			{
+				Completed();
+			}
 		}
 		#endregion
 		

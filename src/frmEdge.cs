@@ -259,6 +259,11 @@ namespace FavoriteLinkChecker
 
             //メインの処理
             DoWork();
+            // With no rows no check reports back, so the run ends here.
+            if (_dt.Rows.Count == 0)
+            {
+                Completed();
+            }
         }
 
         private void btnClose_Click(object sender, EventArgs e)
@@ -332,6 +337,11 @@ namespace FavoriteLinkChecker
                         System.Windows.Forms.MessageBox.Show("Edgeのお気に入りのデータベースを見つけれませんでした。", FavoriteLinkChecker.Properties.Resources.GCONST_ERROR);
                         return rtn;
                     }
+                }
+                else
+                {
+                    System.Windows.Forms.MessageBox.Show("Edgeのお気に入りのパスを判断できません。", FavoriteLinkChecker.Properties.Resources.GCONST_ERROR);
+                    return rtn;
                 }
             }
             else
@@ -1841,9 +1851,10 @@ namespace FavoriteLinkChecker
                     {
                         //やっぱりだめでした
                         System.Windows.Forms.MessageBox.Show(ex2.Message);
-                        // Any failure other than end-of-table rolls back the read transaction. The
-                        // rows added so far stay in _dt.
+                        // Any failure other than end-of-table rolls back the read transaction and
+                        // fails the load. The rows added so far stay in _dt.
                         Api.JetRollback(sesid, RollbackTransactionGrbit.None);
+                        blnRtn = false;
                     }
                 }
                 catch (Exception ex)
@@ -2085,9 +2096,10 @@ namespace FavoriteLinkChecker
 
             // removeData only flags records in the database. The grid keeps showing them until the
             // data is reloaded.
-            removeData(dtDelData);
-
-            System.Windows.Forms.MessageBox.Show(CONST_COMPLETED_DELETE, FavoriteLinkChecker.Properties.Resources.GCONST_INFORMATION);
+            if (removeData(dtDelData))
+            {
+                System.Windows.Forms.MessageBox.Show(CONST_COMPLETED_DELETE, FavoriteLinkChecker.Properties.Resources.GCONST_INFORMATION);
+            }
             this.btnRemove.Enabled = true;
             this.ckbHatena.Enabled = true;
         }
@@ -2128,9 +2140,10 @@ namespace FavoriteLinkChecker
         /// ブックマークファイルのデータを削除済みにする
         /// </summary>
         /// <param name="delTable">削除対象データ</param>
-        /// <returns></returns>
-        private void removeData(DataTable delTable)
+        /// <returns>失敗したらfalse</returns>
+        private bool removeData(DataTable delTable)
         {
+            bool blnRtn = true;
             DataRow dr = null;
             string strDbPath = this._strBookmark;
             string strlogPath = this._strLogPath;
@@ -2293,8 +2306,9 @@ namespace FavoriteLinkChecker
                     {
                         System.Windows.Forms.MessageBox.Show(ex2.Message);
                         // Any other failure during the scan rolls back, so no IsDeleted or
-                        // DateUpdated change from this call remains.
+                        // DateUpdated change from this call remains, and the call fails.
                         Api.JetRollback(sesid, RollbackTransactionGrbit.None);
+                        blnRtn = false;
                     }
                 }
                 catch (Exception ex)
@@ -2306,6 +2320,7 @@ namespace FavoriteLinkChecker
                     }
 
                     System.Windows.Forms.MessageBox.Show(ex.Message);
+                    blnRtn = false;
                 }
             }
             catch (Exception ex)
@@ -2317,6 +2332,7 @@ namespace FavoriteLinkChecker
                 }
 
                 System.Windows.Forms.MessageBox.Show(ex.Message);
+                blnRtn = false;
             }
             finally
             {
@@ -2340,6 +2356,8 @@ namespace FavoriteLinkChecker
                 }
                 Api.JetTerm(instance);
             }
+
+            return blnRtn;
         }
 
         /// <summary>
@@ -2408,11 +2426,12 @@ namespace FavoriteLinkChecker
             }
 
             //重複データ削除
-            this.removeData(dtDelData);
-
             // The message is shown before the reload, so it appears even if GetBookmarkData fails
-            // afterwards.
-            System.Windows.Forms.MessageBox.Show(CONST_CLEAR_DUPLICATION, FavoriteLinkChecker.Properties.Resources.GCONST_INFORMATION);
+            // afterwards; it is not shown when the database could not be changed.
+            if (this.removeData(dtDelData))
+            {
+                System.Windows.Forms.MessageBox.Show(CONST_CLEAR_DUPLICATION, FavoriteLinkChecker.Properties.Resources.GCONST_INFORMATION);
+            }
 
             // Reloading rebuilds _dt, _dicURL and the duplicate count from the database, so rows
             // just flagged as deleted disappear from the grid.

@@ -493,6 +493,11 @@ namespace FavoriteLinkChecker
             this.prgBar.Maximum = _dt.Rows.Count;
 
             DoWork();
+            // With no rows no check reports back, so the run ends here.
+            if (_dt.Rows.Count == 0)
+            {
+                Completed();
+            }
         }
 
         /// <summary>

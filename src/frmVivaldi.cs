@@ -362,6 +362,11 @@ namespace FavoriteLinkChecker
             // DoWork returns as soon as every task is started. The buttons disabled above are
             // re-enabled by Completed.
             DoWork();
+            // With no rows no check reports back, so the run ends here.
+            if (_dt.Rows.Count == 0)
+            {
+                Completed();
+            }
         }
 
         /// <summary>
