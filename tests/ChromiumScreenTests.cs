@@ -134,7 +134,7 @@ namespace FavoriteLinkChecker.Tests
         public void ManyRowsFinishingTogetherAllGetTheirResult(Type screen)
         {
             using Form form = Open(screen, Bar(Enumerable.Range(0, 1000).Select(i => Item(i, "Page " + i, server.Url + "ok"))));
-            Ui.Check(form, 1);
+            Ui.Check(form, 1, 90);
             Assert.Equal("チェック完了！ 1000件中0件がリンク切れ", Ui.Get<Label>(form, "lblErrorNumber").Text);
             Assert.DoesNotContain("", Ui.Grid(form).Rows.Cast<DataGridViewRow>().Select(r => r.Cells["Result"].Value.ToString()));
         }

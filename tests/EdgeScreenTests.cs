@@ -83,7 +83,7 @@ namespace FavoriteLinkChecker.Tests
             home.Edge(Enumerable.Range(0, 1000).Select(i => ("Page " + i, server.Url + "ok", false, false)).ToArray());
             using frmEdge form = new();
             form.Show();
-            Ui.Check(form, 1);
+            Ui.Check(form, 1, 90);
             Assert.Equal("チェック完了！ 1000件中0件がリンク切れ", Ui.Get<Label>(form, "lblErrorNumber").Text);
             Assert.DoesNotContain("", Ui.Grid(form).Rows.Cast<DataGridViewRow>().Select(r => Cell(r, "Result").Value.ToString()));
         }

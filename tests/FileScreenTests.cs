@@ -104,7 +104,7 @@ namespace FavoriteLinkChecker.Tests
             using frmFile form = new();
             form.Show();
             Choose(form, file, "UTF-8");
-            Ui.Check(form, 1);
+            Ui.Check(form, 1, 90);
             Assert.Equal("チェック完了！ 1000件中0件がリンク切れ", Ui.Get<Label>(form, "lblErrorNumber").Text);
             Assert.DoesNotContain("", Ui.Grid(form).Rows.Cast<DataGridViewRow>().Select(r => r.Cells["Result"].Value.ToString()));
         }

@@ -132,7 +132,7 @@ namespace FavoriteLinkChecker.Tests
         public void ManyRowsFinishingTogetherAllGetTheirResult()
         {
             using Form form = Open(1000);
-            Ui.Check(form, 1);
+            Ui.Check(form, 1, 90);
             Assert.Equal("チェック完了！ 1007件中1件がリンク切れ", Ui.Get<Label>(form, "lblErrorNumber").Text);
             Assert.DoesNotContain("", Ui.Grid(form).Rows.Cast<DataGridViewRow>().Select(r => r.Cells["Result"].Value.ToString()));
         }

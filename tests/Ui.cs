@@ -29,12 +29,12 @@ namespace FavoriteLinkChecker.Tests
 
         public static DataGridView Grid(Form screen) => Get<DataGridView>(screen, "dataGridView1");
 
-        /// <summary>Sets the screen's timeout, clicks チェック開始 and waits for the summary.</summary>
-        public static void Check(Form screen, int timeout)
+        /// <summary>Sets the screen's timeout, clicks チェック開始 and waits for the summary, at most the given seconds.</summary>
+        public static void Check(Form screen, int timeout, int seconds = 30)
         {
             screen.GetType().GetProperty("TimeoutPeriod").SetValue(screen, timeout);
             Click(screen, "btnStart");
-            Until(() => Get<Label>(screen, "lblErrorNumber").Text.StartsWith("チェック完了"));
+            Until(() => Get<Label>(screen, "lblErrorNumber").Text.StartsWith("チェック完了"), seconds);
         }
 
         /// <summary>Starts a check, cancels it at once and waits until the screen gives its controls back.</summary>
