@@ -968,7 +968,6 @@ namespace FavoriteLinkChecker
                         dr[10] = urlUpper;
                         dr[8] = resultUpper;
 
-                        // Nothing reached from btnInform_Click or Completed may take rwl.
                         MyDelegate();
                     }
                     finally
