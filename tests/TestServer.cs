@@ -75,11 +75,12 @@ namespace FavoriteLinkChecker.Tests
                     using (client)
                     {
                         NetworkStream stream = client.GetStream();
-                        byte[] request = new byte[4096];
-                        // A TLS handshake starts with 0x16; the byte is only peeked, so the handshake still reads it.
-                        // A plain http request is closed unanswered, but for a /notfound path, which gets 404.
-                        if (client.Client.Receive(request, 1, SocketFlags.Peek) != 1 || request[0] != 0x16)
+                        byte[] first = new byte[1];
+                        // A plain http request is closed unanswered, but for a /notfound path, which gets 404; a TLS
+                        // handshake starts with 0x16.
+                        if (await stream.ReadAsync(first, 0, 1) != 1 || first[0] != 0x16)
                         {
+                            byte[] request = new byte[4096];
                             if (Encoding.ASCII.GetString(request, 0, await stream.ReadAsync(request, 0, request.Length)).Split('\n')[0].Contains("/notfound"))
                             {
                                 byte[] notFound = Encoding.ASCII.GetBytes("HTTP/1.1 404 Not Found\r\nContent-Length: 0\r\nConnection: close\r\n\r\n");
@@ -92,7 +93,7 @@ namespace FavoriteLinkChecker.Tests
                             await Task.Delay(3000);
                             return;
                         }
-                        using SslStream tls = new(stream);
+                        using SslStream tls = new(new PrefixedStream(first[0], stream));
                         await tls.AuthenticateAsServerAsync(certificate);
                         await tls.ReadAsync(new byte[4096], 0, 4096);
                         byte[] answer = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Type: text/html\r\nContent-Length: 56\r\nConnection: close\r\n\r\n"
@@ -101,6 +102,31 @@ namespace FavoriteLinkChecker.Tests
                     }
                 });
             }
+        }
+
+        /// <summary>The network stream with its first byte, read to tell TLS from http, put back in front.</summary>
+        sealed class PrefixedStream(byte first, Stream inner) : Stream
+        {
+            bool pending = true;
+            public override int Read(byte[] buffer, int offset, int count)
+            {
+                if (!pending || count == 0)
+                {
+                    return inner.Read(buffer, offset, count);
+                }
+                pending = false;
+                buffer[offset] = first;
+                return 1;
+            }
+            public override void Write(byte[] buffer, int offset, int count) => inner.Write(buffer, offset, count);
+            public override void Flush() => inner.Flush();
+            public override bool CanRead => true;
+            public override bool CanWrite => true;
+            public override bool CanSeek => false;
+            public override long Length => throw new NotSupportedException();
+            public override long Position { get => throw new NotSupportedException(); set => throw new NotSupportedException(); }
+            public override long Seek(long offset, SeekOrigin origin) => throw new NotSupportedException();
+            public override void SetLength(long value) => throw new NotSupportedException();
         }
 
         static int FreePort()
