@@ -123,7 +123,7 @@ namespace FavoriteLinkChecker.Tests
         {
             using Form form = Open(screen, Bar(new[] { Item(5, "Secure", server.HttpsOnly), Item(6, "Secure but slow", server.HttpsSlow) }));
             Ui.TrustTestCertificate(form);
-            Ui.Check(form, 1);
+            Ui.Check(form, 3);
             Assert.Equal("R", Cell(form, "Secure", "Result"));
             Assert.Equal(server.HttpsOnly.Replace("http://", "https://"), Cell(form, "Secure", "RedirectURL"));
             Assert.Equal("T", Cell(form, "Secure but slow", "Result"));

@@ -91,7 +91,7 @@ namespace FavoriteLinkChecker.Tests
             form.Show();
             Choose(form, file, "UTF-8");
             Ui.TrustTestCertificate(form);
-            Ui.Check(form, 1);
+            Ui.Check(form, 3);
             Assert.Equal("R", Row(form, server.HttpsOnly).Cells["Result"].Value);
             Assert.Equal(server.HttpsOnly.Replace("http://", "https://"), Row(form, server.HttpsOnly).Cells["RedirectURL"].Value);
             Assert.Equal("T", Row(form, server.HttpsSlow).Cells["Result"].Value);

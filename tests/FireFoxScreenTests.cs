@@ -122,7 +122,7 @@ namespace FavoriteLinkChecker.Tests
         {
             using Form form = Open(0, server.HttpsOnly, server.HttpsSlow);
             Ui.TrustTestCertificate(form);
-            Ui.Check(form, 1);
+            Ui.Check(form, 3);
             Assert.Equal("R", Row(form, server.HttpsOnly).Cells["Result"].Value);
             Assert.Equal(server.HttpsOnly.Replace("http://", "https://"), Row(form, server.HttpsOnly).Cells["RedirectURL"].Value);
             Assert.Equal("T", Row(form, server.HttpsSlow).Cells["Result"].Value);

@@ -35,7 +35,7 @@ namespace FavoriteLinkChecker.Tests
         /// <summary>A 404 page on the port of HttpsOnly, whose parent folder /drop, asked over http, is closed unanswered.</summary>
         public string MissingUnderDroppedParent => $"http://127.0.0.1:{((IPEndPoint)secure.LocalEndpoint).Port}/drop/x/notfound";
 
-        /// <summary>As HttpsOnly, but the https request gets no answer for 3 seconds.</summary>
+        /// <summary>As HttpsOnly, but the https request gets no answer for 6 seconds.</summary>
         public string HttpsSlow => $"http://127.0.0.1:{((IPEndPoint)stalled.LocalEndpoint).Port}/secure";
 
         static TestServer()
@@ -90,7 +90,7 @@ namespace FavoriteLinkChecker.Tests
                         }
                         if (!reply)
                         {
-                            await Task.Delay(3000);
+                            await Task.Delay(6000);
                             return;
                         }
                         using SslStream tls = new(new PrefixedStream(first[0], stream));
