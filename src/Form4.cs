@@ -14,7 +14,7 @@ namespace FavoriteLinkChecker
     public class Form4 : Form
     {
         private IContainer components;
-        private Button btnIE;
+        private Button btnVivaldi;
         private Button btnChrome;
         private Button btnClose;
         private Button btnEdge;
@@ -54,7 +54,7 @@ namespace FavoriteLinkChecker
         /// Vivaldi用のボタン 処理
         /// </summary>
         /// <param name="sender"></param>
-        private void btnIE_Click(object sender, EventArgs e)
+        private void btnVivaldi_Click(object sender, EventArgs e)
         {
             //フォルダ以下のDefaultフォルダ検索
             GetProfileForChromium(FormKind.Vivaldi);
@@ -227,11 +227,11 @@ namespace FavoriteLinkChecker
         {
             if (Directory.Exists(Environment.GetFolderPath(Environment.SpecialFolder.Favorites)))
             {
-                btnIE.Enabled = true;
+                btnVivaldi.Enabled = true;
             }
             else
             {
-                btnIE.Enabled = false;
+                btnVivaldi.Enabled = false;
             }
         }
 
@@ -405,7 +405,7 @@ namespace FavoriteLinkChecker
         private void InitializeComponent()
         {
             ComponentResourceManager resources = new ComponentResourceManager(typeof(Form4));
-            btnIE = new Button();
+            btnVivaldi = new Button();
             btnChrome = new Button();
             btnClose = new Button();
             btnEdge = new Button();
@@ -417,16 +417,16 @@ namespace FavoriteLinkChecker
             btnInternetExplorer = new Button();
             SuspendLayout();
             // 
-            // btnIE
+            // btnVivaldi
             // 
-            btnIE.Location = new Point(138, 79);
-            btnIE.Margin = new Padding(4);
-            btnIE.Name = "btnIE";
-            btnIE.Size = new Size(117, 38);
-            btnIE.TabIndex = 0;
-            btnIE.Text = "Vivaldi用";
-            btnIE.UseVisualStyleBackColor = true;
-            btnIE.Click += btnIE_Click;
+            btnVivaldi.Location = new Point(138, 79);
+            btnVivaldi.Margin = new Padding(4);
+            btnVivaldi.Name = "btnVivaldi";
+            btnVivaldi.Size = new Size(117, 38);
+            btnVivaldi.TabIndex = 0;
+            btnVivaldi.Text = "Vivaldi用";
+            btnVivaldi.UseVisualStyleBackColor = true;
+            btnVivaldi.Click += btnVivaldi_Click;
             // 
             // btnChrome
             // 
@@ -542,7 +542,7 @@ namespace FavoriteLinkChecker
             Controls.Add(btnEdge);
             Controls.Add(btnClose);
             Controls.Add(btnChrome);
-            Controls.Add(btnIE);
+            Controls.Add(btnVivaldi);
             FormBorderStyle = FormBorderStyle.FixedSingle;
             Icon = (Icon)resources.GetObject("$this.Icon");
             Margin = new Padding(4);

@@ -63,7 +63,7 @@ namespace FavoriteLinkChecker.Tests
         [Theory]
         [InlineData("btnChrome", "Google/Chrome/User Data", typeof(Form3))]
         [InlineData("btnChromiumEdge", "Microsoft/Edge/User Data", typeof(frmChromiumEdge))]
-        [InlineData("btnIE", "Vivaldi/User Data", typeof(frmVivaldi))]
+        [InlineData("btnVivaldi", "Vivaldi/User Data", typeof(frmVivaldi))]
         public void ChromiumButtonOpensItsScreenWithTheChosenProfile(string button, string userData, Type screen)
         {
             home.Chromium(userData, ("Default", "Person 1", null), ("Profile 1", "Work", OneBookmark));
