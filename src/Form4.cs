@@ -25,11 +25,11 @@ namespace FavoriteLinkChecker
         private Button btnChromiumEdge;
         private Button btnInternetExplorer;
 
-        private readonly string CONST_EDGE_1 = $"Packages\\";
-        private readonly string CONST_EDGE_2 = $"Microsoft.MicrosoftEdge_*";
-        private readonly string CONST_EDGE_4 = $"AC\\MicrosoftEdge\\User\\Default\\DataStore\\Data\\nouser1\\";
-        private readonly string CONST_EDGE_5 = $"DBStore\\";
-        private readonly string CONST_EDGE_DB = $"spartan.edb";
+        private readonly string CONST_EDGE_1 = "Packages\\";
+        private readonly string CONST_EDGE_2 = "Microsoft.MicrosoftEdge_*";
+        private readonly string CONST_EDGE_4 = "AC\\MicrosoftEdge\\User\\Default\\DataStore\\Data\\nouser1\\";
+        private readonly string CONST_EDGE_5 = "DBStore\\";
+        private readonly string CONST_EDGE_DB = "spartan.edb";
         private readonly string CONST_BOOKMARK_PATH_1 = "\\Mozilla\\Firefox\\Profiles\\";
         private readonly string CONST_BOOKMARK_FILE_NAME = "places.sqlite";
 
@@ -136,17 +136,15 @@ namespace FavoriteLinkChecker
         private void btnFireFox_Click(object sender, EventArgs e)
         {
             profiles.Clear();
-            string generalProfile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), $"Mozilla\\Firefox");
-            string profiles2 = Path.Combine(generalProfile, "profiles.ini");
+            string generalProfile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Mozilla\\Firefox");
+            string profilesIni = Path.Combine(generalProfile, "profiles.ini");
 
             // Without profiles.ini the dialog still opens, with an empty list.
-            if (File.Exists(profiles2))
+            if (File.Exists(profilesIni))
             {
-                string? userName = null; ;
-                string? profDir = null;
                 ProfileInfo profile = new();
 
-                foreach (var line in System.IO.File.ReadAllLines(profiles2))
+                foreach (var line in System.IO.File.ReadAllLines(profilesIni))
                 {
                     // A profile is added only when the next [Profile header starts or the file
                     // ends, so it collects every Name= and Path= line after its own header.
@@ -158,14 +156,11 @@ namespace FavoriteLinkChecker
                             profile = new();
                         }
                         profile.profileName = line;
-                        userName = null;
-                        profDir = null;
                     }
                     else if (line.StartsWith("Name="))
                     {
                         // 5 is the length of "Name=" and of "Path=".
-                        userName = line.Substring(5);
-                        profile.userName = userName;
+                        profile.userName = line.Substring(5);
 
                     }
                     else if (line.StartsWith("Path="))
@@ -173,8 +168,7 @@ namespace FavoriteLinkChecker
                         // Relative paths use forward slashes, e.g. "Profiles/ab12.default" becomes
                         // "<AppData>\Mozilla\Firefox\Profiles\ab12.default"; an absolute path (a
                         // profile with IsRelative=0) is kept as it is.
-                        profDir = line.Substring(5).Replace("/", @"\");
-                        profile.path = Path.Combine(generalProfile, profDir);
+                        profile.path = Path.Combine(generalProfile, line.Substring(5).Replace("/", @"\"));
                         // A profile counts as having bookmarks only if places.sqlite is in its
                         // folder.
                         profile.blnBookmarksExist = File.Exists(profile.path + "\\" + CONST_BOOKMARK_FILE_NAME);
@@ -254,10 +248,10 @@ namespace FavoriteLinkChecker
 
         private void CheckFireFox()
         {
-            string email = Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData);
-            email += CONST_BOOKMARK_PATH_1;
+            string profilesDir = Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData);
+            profilesDir += CONST_BOOKMARK_PATH_1;
 
-            if (!System.IO.Directory.Exists(email))
+            if (!System.IO.Directory.Exists(profilesDir))
             {
                 btnFireFox.Enabled = false;
                 return;
@@ -268,14 +262,14 @@ namespace FavoriteLinkChecker
             }
 
             // The button is turned on as soon as any profile folder holds places.sqlite.
-            var aaa = System.IO.Directory.GetDirectories(email);
+            var dirs = System.IO.Directory.GetDirectories(profilesDir);
 
-            if (aaa.Length != 0)
+            if (dirs.Length != 0)
             {
-                foreach (string path in aaa)
+                foreach (string path in dirs)
                 {
-                    string aaa1 = path + "\\" + CONST_BOOKMARK_FILE_NAME;
-                    if (System.IO.File.Exists(aaa1))
+                    string placesPath = path + "\\" + CONST_BOOKMARK_FILE_NAME;
+                    if (System.IO.File.Exists(placesPath))
                     {
                         btnFireFox.Enabled = true;
                         return;
@@ -286,9 +280,9 @@ namespace FavoriteLinkChecker
 
         private void CheckChromiumEdge()
         {
-            string CONST_EDGE_CHROME_PROFILE = Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData);
+            var LocalApp = Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData);
 
-            if (File.Exists(CONST_EDGE_CHROME_PROFILE + @"\Microsoft\Edge\User Data\Default\Bookmarks"))
+            if (File.Exists(LocalApp + @"\Microsoft\Edge\User Data\Default\Bookmarks"))
             {
                 btnChromiumEdge.Enabled = true;
             }
@@ -329,12 +323,12 @@ namespace FavoriteLinkChecker
 
             // Only "Default" and "Profile N" folders count as profiles; other folders under User
             // Data are skipped.
-            var updirectoryNames = Directory.EnumerateDirectories(userDataDir)
+            var profileDirectories = Directory.EnumerateDirectories(userDataDir)
                  .Where(dir => Path.GetFileName(dir) == "Default" || Path.GetFileName(dir).StartsWith("Profile "));
 
-            // Holds up to 100 info_cache entries; slots never filled keep a null AccountName, so
+            // Holds up to 100 info_cache entries; slots never filled keep a null ProfileName, so
             // they never match a folder name below.
-            var accountNames = new (string AccountName, string UserName)[100];
+            var infoCacheNames = new (string ProfileName, string UserName)[100];
 
             int idx = 0;
 
@@ -362,14 +356,14 @@ namespace FavoriteLinkChecker
                         if (infoCacheItem.Value.TryGetProperty("name", out var nameProperty))
                         {
                             string userName = nameProperty.GetString();
-                            accountNames[idx] = (profileName.Trim(), userName.TrimEnd());
+                            infoCacheNames[idx] = (profileName.Trim(), userName.TrimEnd());
 
                             idx++;
                         }
                     }
                 }
 
-                foreach (var dir in updirectoryNames)
+                foreach (var dir in profileDirectories)
                 {
                     var profileInfo = new ProfileInfo();
                     profileInfo.path = dir;
@@ -378,11 +372,11 @@ namespace FavoriteLinkChecker
 
                     // The whole array is scanned with no break, so if two entries share a folder
                     // name, the later one's user name wins.
-                    for (int data = 0; data < accountNames.Length; data++)
+                    for (int i = 0; i < infoCacheNames.Length; i++)
                     {
-                        if (profileInfo.profileName == accountNames[data].AccountName)
+                        if (profileInfo.profileName == infoCacheNames[i].ProfileName)
                         {
-                            profileInfo.userName = accountNames[data].UserName;
+                            profileInfo.userName = infoCacheNames[i].UserName;
                         }
                     }
                     profiles.Add(profileInfo);
