@@ -327,8 +327,8 @@ namespace FavoriteLinkChecker
             this.Margin = new System.Windows.Forms.Padding(4);
             this.Name = "frmVivaldi";
             this.Text = "Vivaldi用画面";
-            this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.Form3_FormClosed);
-            this.Load += new System.EventHandler(this.Form3_Load);
+            this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.frmVivaldi_FormClosed);
+            this.Load += new System.EventHandler(this.frmVivaldi_Load);
             this.pnlMenu.ResumeLayout(false);
             this.pnlMenu.PerformLayout();
             ((System.ComponentModel.ISupportInitialize)(this.dataGridView1)).EndInit();

@@ -237,7 +237,7 @@ namespace FavoriteLinkChecker
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void Form3_Load(object sender, EventArgs e)
+        private void frmVivaldi_Load(object sender, EventArgs e)
         {
             // Load always sets 40 seconds, replacing any value given to TimeoutPeriod before the
             // form was shown.
@@ -436,7 +436,7 @@ namespace FavoriteLinkChecker
                 // フォームが閉じられたら、ここで排除しないとDepose後にアクセスして落ちる…
                 if (_canceled) { return dr; }
                 // Column 6 is URL. Every numeric index in this method follows the order in which
-                // Form3_Load adds the columns.
+                // frmVivaldi_Load adds the columns.
                 url = dr[6].ToString();
             }
             finally
@@ -453,7 +453,7 @@ namespace FavoriteLinkChecker
             string strTitle = string.Empty;
 
             // disposeHandler false keeps the shared handler alive when this client is disposed; it
-            // is disposed once, in Form3_FormClosed. Every request therefore shares one connection
+            // is disposed once, in frmVivaldi_FormClosed. Every request therefore shares one connection
             // pool and one TLS setting.
             using (HttpClient httpClient = new HttpClient(handler, false))
             {
@@ -1072,7 +1072,7 @@ namespace FavoriteLinkChecker
                             else
                             {
                                 // This client gets its own default handler, so the TLS setting
-                                // made in Form3_Load does not apply to it.
+                                // made in frmVivaldi_Load does not apply to it.
                                 HttpClient httpClientUp = new HttpClient();
                                 httpClientUp.Timeout = new TimeSpan(0, 0, TimeoutPeriod);
 
@@ -1849,7 +1849,7 @@ namespace FavoriteLinkChecker
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void Form3_FormClosed(object sender, FormClosedEventArgs e)
+        private void frmVivaldi_FormClosed(object sender, FormClosedEventArgs e)
         {
             // Every client is built with disposeHandler false, so the shared handler is disposed
             // only here.
