@@ -385,9 +385,8 @@ namespace FavoriteLinkChecker
             //重複チェック用ハッシュから重複数を表示する列に値を戻す
             foreach (var drt in _dt.AsEnumerable())
             {
-                // Column 0 is Duplication (CONST_DUPLICATION_COUNT). It holds how many rows share
-                // this URL, with 1 meaning unique.
-                drt[0] = _dicURL[drt[CONST_URL_COLUMN_INDEX].ToString()].ToString();
+                // The Duplication column holds how many rows share this URL, with 1 meaning unique.
+                drt[CONST_DUPLICATION_COUNT] = _dicURL[drt[CONST_URL_COLUMN_INDEX].ToString()].ToString();
             }
             //重複件数を取得
             foreach (var key in _dicURL.Keys)

@@ -435,9 +435,7 @@ namespace FavoriteLinkChecker
             {
                 // フォームが閉じられたら、ここで排除しないとDepose後にアクセスして落ちる…
                 if (_canceled) { return dr; }
-                // Column 6 is URL. Every numeric index in this method follows the order in which
-                // frmVivaldi_Load adds the columns.
-                url = dr[6].ToString();
+                url = dr[CONST_URL_COLUMN_INDEX].ToString();
             }
             finally
             {
@@ -957,16 +955,15 @@ namespace FavoriteLinkChecker
                     rwl.AcquireWriterLock(CONST_TIMEOUT_ASYNC);
                     try
                     {
-                        // 4 is Result, 7 RedirectURL, 8 UpResult, 9 UpTitle and 10 UpURL.
-                        dr[4] = result;
+                        dr[CONST_RESULT_COLUMN_INDEX] = result;
                         // An empty redirectURL leaves whatever the column already holds.
                         if (redirectURL != string.Empty)
                         {
-                            dr[7] = redirectURL;
+                            dr[CONST_REDIRECT_URL_COLUMN_INDEX] = redirectURL;
                         }
-                        dr[9] = strTitle;
-                        dr[10] = urlUpper;
-                        dr[8] = resultUpper;
+                        dr[CONST_UPPER_TITLE_COLUMN_INDEX] = strTitle;
+                        dr[CONST_UPPER_URL_COLUMN_INDEX] = urlUpper;
+                        dr[CONST_UPPER_RESULT_COLUMN_INDEX] = resultUpper;
 
                         MyDelegate();
                     }
@@ -1001,7 +998,7 @@ namespace FavoriteLinkChecker
             {
                 // フォームが閉じられたら、ここで排除しないとDepose後にアクセスして落ちる…
                 if (_canceled) { return dr; }
-                url = dr[6].ToString();
+                url = dr[CONST_URL_COLUMN_INDEX].ToString();
             }
             finally
             {
@@ -1392,14 +1389,14 @@ namespace FavoriteLinkChecker
             rwl.AcquireWriterLock(CONST_TIMEOUT_ASYNC);
             try
             {
-                dr[4] = result;
+                dr[CONST_RESULT_COLUMN_INDEX] = result;
                 if (redirectURL != string.Empty)
                 {
-                    dr[7] = redirectURL;
+                    dr[CONST_REDIRECT_URL_COLUMN_INDEX] = redirectURL;
                 }
-                dr[9] = strTitle;
-                dr[10] = urlUpper;
-                dr[8] = resultUpper;
+                dr[CONST_UPPER_TITLE_COLUMN_INDEX] = strTitle;
+                dr[CONST_UPPER_URL_COLUMN_INDEX] = urlUpper;
+                dr[CONST_UPPER_RESULT_COLUMN_INDEX] = resultUpper;
 
                 if (base.InvokeRequired) { this.Invoke(new delProgress(MyDelegate), null); }
 
@@ -1571,7 +1568,7 @@ namespace FavoriteLinkChecker
             foreach (DataRow dr1 in _dt.Rows)
             {
                 // Stored as text because the Duplication column is typed string.
-                dr1[CONST_DUPLICATION_COLUMN_NAME] = _dicURL[dr1[6].ToString()].ToString();
+                dr1[CONST_DUPLICATION_COLUMN_NAME] = _dicURL[dr1[CONST_URL_COLUMN_INDEX].ToString()].ToString();
             }
 
             foreach (string key in _dicURL.Keys)
