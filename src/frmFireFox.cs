@@ -263,94 +263,94 @@ namespace FavoriteLinkChecker
             this.TimeoutPeriod = CONST_TIMEOUT_PERIOD;
 
             // 重複
-            System.Data.DataColumn col0000 = new System.Data.DataColumn();
-            col0000.ColumnName = CONST_DUPLICATION_COLUMN_NAME;
-            col0000.DataType = typeof(string);
-            col0000.Caption = "重複";
+            System.Data.DataColumn dcDuplication = new System.Data.DataColumn();
+            dcDuplication.ColumnName = CONST_DUPLICATION_COLUMN_NAME;
+            dcDuplication.DataType = typeof(string);
+            dcDuplication.Caption = "重複";
             // 残すフラグ
-            System.Data.DataColumn col0001 = new System.Data.DataColumn();
-            col0001.ColumnName = CONST_STAY_COLUMN_NAME;
-            col0001.DataType = typeof(bool);
-            col0001.Caption = "残す";
+            System.Data.DataColumn dcStayFlag = new System.Data.DataColumn();
+            dcStayFlag.ColumnName = CONST_STAY_COLUMN_NAME;
+            dcStayFlag.DataType = typeof(bool);
+            dcStayFlag.Caption = "残す";
             // The default of false gives rows loaded by Fill a real bool instead of DBNull, which
             // the (bool) casts in the cell click handler and in the delete loop depend on.
-            col0001.DefaultValue = false;
+            dcStayFlag.DefaultValue = false;
             // 削除フラグ
-            System.Data.DataColumn col0002 = new System.Data.DataColumn();
-            col0002.ColumnName = CONST_DELETE_COLUMN_NAME;
-            col0002.DataType = typeof(bool);
-            col0002.Caption = "削除";
-            col0002.DefaultValue = false;
+            System.Data.DataColumn dcDeleteFlag = new System.Data.DataColumn();
+            dcDeleteFlag.ColumnName = CONST_DELETE_COLUMN_NAME;
+            dcDeleteFlag.DataType = typeof(bool);
+            dcDeleteFlag.Caption = "削除";
+            dcDeleteFlag.DefaultValue = false;
             // 置き換えないフラグ
-            System.Data.DataColumn col0003 = new System.Data.DataColumn();
-            col0003.ColumnName = CONST_NOT_REPLACE_COLUMN_NAME;
-            col0003.DataType = typeof(bool);
-            col0003.Caption = "置き換えない";
-            col0003.DefaultValue = false;
+            System.Data.DataColumn dcNotReplaceFlag = new System.Data.DataColumn();
+            dcNotReplaceFlag.ColumnName = CONST_NOT_REPLACE_COLUMN_NAME;
+            dcNotReplaceFlag.DataType = typeof(bool);
+            dcNotReplaceFlag.Caption = "置き換えない";
+            dcNotReplaceFlag.DefaultValue = false;
             // 結果
-            System.Data.DataColumn col0004 = new System.Data.DataColumn();
-            col0004.ColumnName =CONST_RESULT_COLUMN_NAME;
-            col0004.DataType = typeof(string);
-            col0004.Caption = "結果";
+            System.Data.DataColumn dcResult = new System.Data.DataColumn();
+            dcResult.ColumnName =CONST_RESULT_COLUMN_NAME;
+            dcResult.DataType = typeof(string);
+            dcResult.Caption = "結果";
             // タイトル
-            System.Data.DataColumn col0005 = new System.Data.DataColumn();
-            col0005.ColumnName =CONST_TITLE_COLUMN_NAME;
-            col0005.DataType = typeof(string);
-            col0005.Caption = "タイトル";
+            System.Data.DataColumn dcTitle = new System.Data.DataColumn();
+            dcTitle.ColumnName =CONST_TITLE_COLUMN_NAME;
+            dcTitle.DataType = typeof(string);
+            dcTitle.Caption = "タイトル";
             // URL
-            System.Data.DataColumn col0006 = new System.Data.DataColumn();
-            col0006.ColumnName = CONST_URL_COLUMN_NAME;
-            col0006.DataType = typeof(string);
-            col0006.Caption = "URL";
+            System.Data.DataColumn dcURL = new System.Data.DataColumn();
+            dcURL.ColumnName = CONST_URL_COLUMN_NAME;
+            dcURL.DataType = typeof(string);
+            dcURL.Caption = "URL";
             // リダイレクトURL
-            System.Data.DataColumn col0007 = new System.Data.DataColumn();
-            col0007.ColumnName = CONST_REDIRECT_URL_COLUMN_NAME;
-            col0007.DataType = typeof(string);
-            col0007.Caption = "リダイレクトURL";
+            System.Data.DataColumn dcRedirectURL = new System.Data.DataColumn();
+            dcRedirectURL.ColumnName = CONST_REDIRECT_URL_COLUMN_NAME;
+            dcRedirectURL.DataType = typeof(string);
+            dcRedirectURL.Caption = "リダイレクトURL";
             // 上の階層の結果
-            System.Data.DataColumn col0008 = new System.Data.DataColumn();
-            col0008.ColumnName = CONST_UPPER_RESULT_COLUMN_NAME;
-            col0008.DataType = typeof(string);
-            col0008.Caption = "上の階層の結果";
+            System.Data.DataColumn dcUpResult = new System.Data.DataColumn();
+            dcUpResult.ColumnName = CONST_UPPER_RESULT_COLUMN_NAME;
+            dcUpResult.DataType = typeof(string);
+            dcUpResult.Caption = "上の階層の結果";
             // 上の階層のタイトル
-            System.Data.DataColumn col0009 = new System.Data.DataColumn();
-            col0009.ColumnName = CONST_UPPER_TITLE_COLUMN_NAME;
-            col0009.DataType = typeof(string);
-            col0009.Caption = "上の階層のタイトル";
+            System.Data.DataColumn dcUpTitle = new System.Data.DataColumn();
+            dcUpTitle.ColumnName = CONST_UPPER_TITLE_COLUMN_NAME;
+            dcUpTitle.DataType = typeof(string);
+            dcUpTitle.Caption = "上の階層のタイトル";
             // 上の階層のURL
-            System.Data.DataColumn col0010 = new System.Data.DataColumn();
-            col0010.ColumnName = CONST_UPPER_URL_COLUMN_NAME;
-            col0010.DataType = typeof(string);
-            col0010.Caption = "上の階層のURL";
+            System.Data.DataColumn dcUpURL = new System.Data.DataColumn();
+            dcUpURL.ColumnName = CONST_UPPER_URL_COLUMN_NAME;
+            dcUpURL.DataType = typeof(string);
+            dcUpURL.Caption = "上の階層のURL";
             // urlテーブルのID
-            System.Data.DataColumn col0011 = new System.Data.DataColumn();
-            col0011.ColumnName = CONST_URL_ID_COLUMN_NAME;
-            col0011.DataType = typeof(int);
-            col0011.Caption = "id";
+            System.Data.DataColumn dcURLId = new System.Data.DataColumn();
+            dcURLId.ColumnName = CONST_URL_ID_COLUMN_NAME;
+            dcURLId.DataType = typeof(int);
+            dcURLId.Caption = "id";
             // bookmarkテーブルのID
-            System.Data.DataColumn col0012 = new System.Data.DataColumn();
-            col0012.ColumnName = CONST_BOOKMARK_ID_COLUMN_NAME;
-            col0012.DataType = typeof(int);
-            col0012.Caption = "ブックマークID";
+            System.Data.DataColumn dcBookmarkId = new System.Data.DataColumn();
+            dcBookmarkId.ColumnName = CONST_BOOKMARK_ID_COLUMN_NAME;
+            dcBookmarkId.DataType = typeof(int);
+            dcBookmarkId.Caption = "ブックマークID";
 
             // The add order fixes the positions that CONST_BASE_COLUMN_INDEX and its offsets point
             // at: Duplication 0, StayFlag 1, DeleteFlag 2, NotReplaceFlag 3, Result 4, MyTitle 5,
             // URL 6, RedirectURL 7, UpResult 8, UpTitle 9, UpURL 10, id 11, BOOKMARK_ID 12.
             // Reordering these adds breaks every row[index] access, and the columns must exist
             // before the first Fill.
-            _dt.Columns.Add(col0000);
-            _dt.Columns.Add(col0001);
-            _dt.Columns.Add(col0002);
-            _dt.Columns.Add(col0003);
-            _dt.Columns.Add(col0004);
-            _dt.Columns.Add(col0005);
-            _dt.Columns.Add(col0006);
-            _dt.Columns.Add(col0007);
-            _dt.Columns.Add(col0008);
-            _dt.Columns.Add(col0009);
-            _dt.Columns.Add(col0010);
-            _dt.Columns.Add(col0011);
-            _dt.Columns.Add(col0012);
+            _dt.Columns.Add(dcDuplication);
+            _dt.Columns.Add(dcStayFlag);
+            _dt.Columns.Add(dcDeleteFlag);
+            _dt.Columns.Add(dcNotReplaceFlag);
+            _dt.Columns.Add(dcResult);
+            _dt.Columns.Add(dcTitle);
+            _dt.Columns.Add(dcURL);
+            _dt.Columns.Add(dcRedirectURL);
+            _dt.Columns.Add(dcUpResult);
+            _dt.Columns.Add(dcUpTitle);
+            _dt.Columns.Add(dcUpURL);
+            _dt.Columns.Add(dcURLId);
+            _dt.Columns.Add(dcBookmarkId);
 
             // セキュリティプロトコルの設定
             handler.SslProtocols = System.Security.Authentication.SslProtocols.Tls12
