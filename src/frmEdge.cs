@@ -357,7 +357,7 @@ namespace FavoriteLinkChecker
         private void frmEdge_Load(object sender, EventArgs e)
         {
             //タイムアウト期間（ミリ秒）
-            TimeoutPeriod = 10000;
+            TimeoutPeriod = CONST_TIMEOUT_PERIOD;
 
             //この画面に表示するときは、グリッドは自動生成しない
             dataGridView1.AutoGenerateColumns = false;
