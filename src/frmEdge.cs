@@ -1702,8 +1702,8 @@ namespace FavoriteLinkChecker
             // length with that buffer.
             int intColLength = 5120;
             int intColActual = 0;
-            JET_RETINFO retify = new JET_RETINFO();
-            retify.itagSequence = 1;
+            JET_RETINFO retinfo = new JET_RETINFO();
+            retinfo.itagSequence = 1;
 
             JET_SESID sesid = JET_SESID.Nil;
             JET_DBID dbid = JET_DBID.Nil;
@@ -1780,7 +1780,7 @@ namespace FavoriteLinkChecker
 
                             #region 削除フラグ
                             Api.JetRetrieveColumn(sesid, tableid,
-                                columnidIsDeletedFlag.columnid, coldata, intColLength, out intColActual, RetrieveColumnGrbit.None, retify);
+                                columnidIsDeletedFlag.columnid, coldata, intColLength, out intColActual, RetrieveColumnGrbit.None, retinfo);
                             // The flag is decoded as a little-endian Int32 from a zeroed buffer. A
                             // stored single byte 0xFF gives bytes FF 00 00 00, which reads as 255.
                             // That is why CONST_TRUE is 255 and not 1.
@@ -1799,7 +1799,7 @@ namespace FavoriteLinkChecker
 
                             #region フォルダ
                             Api.JetRetrieveColumn(sesid, tableid,
-                                columnidIsFolderFlag.columnid, coldata, intColLength, out intColActual, RetrieveColumnGrbit.None, retify);
+                                columnidIsFolderFlag.columnid, coldata, intColLength, out intColActual, RetrieveColumnGrbit.None, retinfo);
                             dr[CONST_ISFOLDER_COLUMN_NAME] = BitConverter.ToInt32(coldata, 0);
                             coldata = new byte[coldata.Length];
 
@@ -1813,20 +1813,20 @@ namespace FavoriteLinkChecker
 
                             //行の情報
                             Api.JetRetrieveColumn(sesid, tableid,
-                                columnidRowId.columnid, coldata, intColLength, out intColActual, RetrieveColumnGrbit.None, retify);
+                                columnidRowId.columnid, coldata, intColLength, out intColActual, RetrieveColumnGrbit.None, retinfo);
                             dr[CONST_ROWID_COLUMN_NAME] = BitConverter.ToInt32(coldata, 0);
                             coldata = new byte[coldata.Length];
 
                             //データの取得
                             Api.JetRetrieveColumn(sesid, tableid,
-                                columnidTitle.columnid, coldata, intColLength, out intColActual, RetrieveColumnGrbit.None, retify);
+                                columnidTitle.columnid, coldata, intColLength, out intColActual, RetrieveColumnGrbit.None, retinfo);
 
                             //末尾のヌル文字をトリムしてから格納（unicodeでエンコードしてあるから末尾のヌル文字が大量）
                             dr[CONST_TITLE_COLUMN_NAME] = Encoding.GetEncoding("UTF-16").GetString(coldata).TrimEnd('\0');
                             coldata = new byte[coldata.Length];
 
                             Api.JetRetrieveColumn(sesid, tableid,
-                                columnidURL.columnid, coldata, intColLength, out intColActual, RetrieveColumnGrbit.None, retify);
+                                columnidURL.columnid, coldata, intColLength, out intColActual, RetrieveColumnGrbit.None, retinfo);
                             // Like the title, the URL is decoded from the whole 5120-byte buffer
                             // as UTF-16, so at most 2560 characters are read. TrimEnd removes the
                             // zero padding after the value.
@@ -2161,8 +2161,8 @@ namespace FavoriteLinkChecker
             byte[] coldata = new byte[5120];
             int intColLength = 5120;
             int intColActual = 0;
-            JET_RETINFO retify = new JET_RETINFO();
-            retify.itagSequence = 1;
+            JET_RETINFO retinfo = new JET_RETINFO();
+            retinfo.itagSequence = 1;
 
             // The page size is read before any instance exists because
             // SystemParameters.DatabasePageSize must be set before JetInit.
@@ -2228,7 +2228,7 @@ namespace FavoriteLinkChecker
 
                             #region 削除済みフラグ
                             Api.JetRetrieveColumn(sesid, tableid,
-                                columnidIsDeletedFlag.columnid, coldata, intColLength, out intColActual, RetrieveColumnGrbit.None, retify);
+                                columnidIsDeletedFlag.columnid, coldata, intColLength, out intColActual, RetrieveColumnGrbit.None, retinfo);
                             dr[CONST_ISDELETED_COLUMN_NAME] = BitConverter.ToInt32(coldata, 0);
                             coldata = new byte[coldata.Length];
 
@@ -2242,7 +2242,7 @@ namespace FavoriteLinkChecker
 
                             #region フォルダ
                             Api.JetRetrieveColumn(sesid, tableid,
-                                columnidIsFolderFlag.columnid, coldata, intColLength, out intColActual, RetrieveColumnGrbit.None, retify);
+                                columnidIsFolderFlag.columnid, coldata, intColLength, out intColActual, RetrieveColumnGrbit.None, retinfo);
                             dr[CONST_ISFOLDER_COLUMN_NAME] = BitConverter.ToInt32(coldata, 0);
                             coldata = new byte[coldata.Length];
 
@@ -2256,7 +2256,7 @@ namespace FavoriteLinkChecker
 
                             //行の情報
                             Api.JetRetrieveColumn(sesid, tableid,
-                                columnidRowId.columnid, coldata, intColLength, out intColActual, RetrieveColumnGrbit.None, retify);
+                                columnidRowId.columnid, coldata, intColLength, out intColActual, RetrieveColumnGrbit.None, retinfo);
                             dr[CONST_ROWID_COLUMN_NAME] = BitConverter.ToInt32(coldata, 0);
                             coldata = new byte[coldata.Length];
 
