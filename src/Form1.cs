@@ -813,10 +813,7 @@ namespace FavoriteLinkChecker
                     // statuses are read in the exception handlers, and a timeout gives T.
                     if (url.StartsWith("http://"))
                     {
-                        // string.Clone returns the same instance. Replace below builds the new
-                        // string, so url itself is unchanged.
-                        upURL = (string)url.Clone();
-
+                        upURL = url;
                         upURL = upURL.Replace("http://", "https://");
                         using var req2 = new HttpClient();
                         req2.Timeout = new TimeSpan(0, 0, this.TimeoutPeriod);

@@ -139,7 +139,7 @@ namespace FavoriteLinkChecker
         /// <summary>
         /// 重複数
         /// </summary>
-        int _duplicationCount = (int)CONST_DUPLICATION_COUNT;
+        int _duplicationCount = CONST_DUPLICATION_COUNT;
 
         /// <summary>
         /// timeout 時間
@@ -990,7 +990,7 @@ namespace FavoriteLinkChecker
 
             _dicURL.Clear();
 
-            _duplicationCount = (int)CONST_DUPLICATION_COUNT;
+            _duplicationCount = CONST_DUPLICATION_COUNT;
 
             // Matchの生成
             if (this.Profile.blnBookmarksExist)
